@@ -1,0 +1,7 @@
+namespace IXNEVAN.SSP.Common
+{
+    public static class Constants
+    {
+        public const string CONST_LOG_CONFIG_FILE_NAME = "log.config";
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace IXNEVAN.SSP.Common.Exceptions
+{
+    public class NotAuthorizedException : Exception
+    {
+        public NotAuthorizedException()
+            : base()
+        {}
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Configuration;
+using System.ComponentModel.Composition;
+using IXNEVAN.SSP.Common.Interfaces;
+using IXNEVAN.SSP.Common.Logging;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.IMAPManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.ExchangeMailManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Scheduler;
+
+namespace IXNEVAN.SSP.Customer.Brisavik.Initializers
+{
+    [Export(typeof (IActorInitializer))]
+    public class ScheduleReadMsgInInitializer : IActorInitializer
+    {
+        public void RunAfterStartup(IActorFactoryService actorFactoryService)
+        {
+            var iActorRef = actorFactoryService.CreateRootActor<IMAPActor>("ActorScheduler_IMAPActor");
+            var wakeupSchedulerActor = actorFactoryService.CreateRootActor<WakeupSchedulerActor>("ActorScheduler_WakeupSchedulerActor");
+
+            Logger.Info($"Scheduled ReadMsgInCommand to run every 60 seconds.");
+
+            var actorSystem = actorFactoryService.GetActorSystem();
+            Logger.Info($"Scheduled WakeupSchedulerCmd to run every 60 seconds.");
+            actorSystem.Scheduler.ScheduleTellRepeatedly(TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(60),
+                wakeupSchedulerActor, new WakeupSchedulerCmd(), null);
+
+            if ("off".Equals(ConfigurationManager.AppSettings["MailPolling"], StringComparison.CurrentCultureIgnoreCase)) return;
+            actorSystem.Scheduler.ScheduleTellRepeatedly(
+            TimeSpan.FromSeconds(5),
+            TimeSpan.FromSeconds(120),
+            iActorRef,
+            new ReceiveMessagesCmd(),
+            null );
+        }
+
+        public int Order { get { return 100; } }
+    }
+}

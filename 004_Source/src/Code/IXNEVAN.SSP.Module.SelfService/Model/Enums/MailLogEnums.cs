@@ -1,0 +1,8 @@
+namespace IXNEVAN.SSP.Module.SelfService.Model.Enums
+{
+    public enum MailLogStatusEnum
+    {
+        Sent = 10,
+        Test = 20
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel.Composition;
+using Akka.Util;
+using Dapper;
+using IXNEVAN.SSP.Module.SelfService.Data.Contexts;
+using IXNEVAN.SSP.Module.SelfService.Model.Domain;
+
+namespace IXNEVAN.SSP.Module.SelfService.Services.EmployeeService
+{
+    public interface IEmployeeService
+    {
+        int GenerateEmployeeNumber(int companyParam, int mainRole, int location, int typeOfEmployment);
+    }
+}

@@ -1,0 +1,65 @@
+using Akka.Actor;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Google;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.IndexManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TicketManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.User;
+using IXNEVAN.SSP.Module.SelfService.Integration.Model;
+using IXNEVAN.SSP.Module.SelfService.Integration.Events;
+using IXNEVAN.SSP.Common;
+using IXNEVAN.SSP.Model.Models;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using IXNEVAN.SSP.Common.Helpers;
+using IXNEVAN.SSP.Model;
+using IXNEVAN.SSP.Module.SelfService.Model.Domain;
+using IXNEVAN.SSP.Module.SelfService.Model.Enums;
+using IXNEVAN.SSP.Model.Requests;
+using IXNEVAN.SSP.Module.SelfService.Model.Index;
+using IXNEVAN.SSP.Module.SelfService.Model.ViewModel;
+using IXNEVAN.SSP.Module.SelfService.Notifications;
+using IXNEVAN.SSP.Module.SelfService.Notifications.Services.Ticket;
+using IXNEVAN.SSP.Module.SelfService.Services.AntiVirus;
+using IXNEVAN.SSP.Module.SelfService.Services.TicketCaseId;
+using IXNEVAN.SSP.Module.SelfService.Services.Document;
+using IXNEVAN.SSP.Module.SelfService.Services.Entity;
+using IXNEVAN.SSP.Module.SelfService.Services.Group;
+using IXNEVAN.SSP.Module.SelfService.Services.MsgInOut;
+using IXNEVAN.SSP.Module.SelfService.Services.Permission;
+using IXNEVAN.SSP.Module.SelfService.Services.Task;
+using IXNEVAN.SSP.Module.SelfService.Services.Usage;
+using IXNEVAN.SSP.Module.SelfService.Services.Workflow;
+using IXNEVAN.SSP.Model.Interfaces;
+using IXNEVAN.SSP.Module.SelfService.Data.DTO;
+using IXNEVAN.SSP.Module.SelfService.Helpers;
+using MongoDB.Bson;
+using Newtonsoft.Json.Linq;
+using Task = System.Threading.Tasks.Task;
+
+namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
+{
+    public interface ITicketService
+    {
+        void DeleteTicket(long ticketId, SharePointHeadersModel getSpRequestInfo);
+        void SendTicketEvent(SharePointHeadersModel sharePointHeadersModel, long ticketId, string ticketEvent, string tenantKey, long taskId = 0, string wguid = null);
+        IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket SaveTicket(JsonRequest jsonRequest,
+            SharePointHeadersModel sharePointHeadersModel,
+            string tenantKey);
+        IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket SaveTicket(SharePointHeadersModel sharePointHeadersModel,
+            IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket ticket);
+        IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket GetTicket(SharePointHeadersModel sharePointHeadersModel,
+            long id);
+        List<IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket> GetDrafts(SharePointHeadersModel sharePointHeadersModel, int testMode);
+        List<IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket> GetSubmitted(SharePointHeadersModel sharePointHeadersModel, int testMode);
+        List<IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket> GetReview(SharePointHeadersModel sharePointHeadersModel, int testMode);
+        List<IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket> GetWaiting(SharePointHeadersModel sharePointHeadersModel, int testMode);
+
+        List<IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket> GetApprovals(
+            SharePointHeadersModel getSpRequestInfo, int testMode);
+        string GetTicketExport(SharePointHeadersModel sharePointHeadersModel, long ticketId);
+        void ReplayProcess(long ticketId, string processGuid, string tenantKey);
+    }
+}

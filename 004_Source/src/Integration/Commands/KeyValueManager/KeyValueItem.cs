@@ -1,0 +1,17 @@
+using System;
+
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.KeyValueManager
+{
+    public class KeyValueItem
+    {
+        public KeyValueItem(object properties)
+        {
+            Properties = properties;
+            Created = DateTime.Now;
+        }
+
+        public Object Properties { get; set; }
+
+        public DateTime Created { get; set; }
+    }
+}

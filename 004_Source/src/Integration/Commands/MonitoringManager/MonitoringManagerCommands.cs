@@ -1,0 +1,6 @@
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.MonitoringManager
+{
+    public class RunSystemTestCmd
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.SharePointSync
+{
+    public class RunSyncCmd    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.TicketManager
+{
+    public class PingCmd
+    {
+    }
+}

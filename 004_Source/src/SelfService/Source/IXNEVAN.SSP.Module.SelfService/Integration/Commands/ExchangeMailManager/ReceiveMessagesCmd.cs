@@ -1,0 +1,10 @@
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.ExchangeMailManager
+{
+    public class ReceiveMessagesCmd
+    {
+        public ReceiveMessagesCmd()
+        {
+
+        }
+    }
+}

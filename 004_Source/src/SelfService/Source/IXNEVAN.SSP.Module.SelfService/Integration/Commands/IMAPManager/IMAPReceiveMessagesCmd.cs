@@ -1,0 +1,10 @@
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.IMAPManager
+{
+    public class IMAPReceiveMessagesCmd
+    {
+        public IMAPReceiveMessagesCmd()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
+{
+    public class TicketEventActorNotUsed
+    {
+        public TicketEventActorNotUsed()
+        {
+        }
+    }
+
+}

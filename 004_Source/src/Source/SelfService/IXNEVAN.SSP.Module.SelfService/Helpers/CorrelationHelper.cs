@@ -1,0 +1,15 @@
+namespace IXNEVAN.SSP.Module.SelfService.Helpers
+{
+    public class CorrelationHelper
+    {
+        public CorrelationHelper()
+        {
+        }
+    }
+
+    public struct hejsan {
+        private long ticketid;
+        private long taskid;
+        private string pguid;
+    }
+}

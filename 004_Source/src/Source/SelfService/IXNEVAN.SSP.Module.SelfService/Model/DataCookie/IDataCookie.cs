@@ -1,0 +1,7 @@
+namespace IXNEVAN.SSP.Module.SelfService.Model.DataCookie
+{
+    public interface IDataCookie
+    {
+        string Serialize();
+    }
+}

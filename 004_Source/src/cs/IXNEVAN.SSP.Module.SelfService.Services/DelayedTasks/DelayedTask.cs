@@ -1,0 +1,9 @@
+using IXNEVAN.SSP.Model;
+
+namespace IXNEVAN.SSP.Module.SelfService.Services.DelayedTasks
+{
+    public class DelayedTaskModel
+    {
+       
+    }
+}
