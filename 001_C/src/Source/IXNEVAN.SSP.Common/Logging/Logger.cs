@@ -12,7 +12,7 @@ namespace IXNEVAN.SSP.Common.Logging
 
         static Logger()
         {
-            var fileInfo = new FileInfo(AssemblyHelper.AssemblyDirectory + @"\log.config");
+            var fileInfo = new FileInfo(Path.Combine(AssemblyHelper.AssemblyDirectory, "log.config"));
             log4net.Config.XmlConfigurator.ConfigureAndWatch(fileInfo);
 
             if (!fileInfo.Exists)

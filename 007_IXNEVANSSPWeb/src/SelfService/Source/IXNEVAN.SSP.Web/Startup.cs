@@ -20,7 +20,6 @@ using IXNEVAN.SSP.Common.Exceptions;
 using IXNEVAN.SSP.Common.Extensions;
 using IXNEVAN.SSP.Common.Helpers;
 using IXNEVAN.SSP.Data;
-using IXNEVAN.SSP.Data.CloudIntegration;
 using IXNEVAN.SSP.Web.AuthenticationFilters;
 using IXNEVAN.SSP.Web.FileExtensionContentTypeProviders;
 using IXNEVAN.SSP.Web.FileSystem;
@@ -63,8 +62,6 @@ namespace IXNEVAN.SSP.Web
 
             try
             {
-                RavenDbContext.Initialize();
-
                 var catalog = new DirectoryCatalog(AssemblyHelper.AssemblyDirectory);
                 var container = new CompositionContainer(catalog);
 
@@ -83,7 +80,7 @@ namespace IXNEVAN.SSP.Web
 
         private FileServerOptions GetFileServerOptions()
         {
-            var aggregatedPaths = Settings.FileRoot.Split(',').Select(x => AssemblyHelper.AssemblyDirectory + "\\" + x);
+            var aggregatedPaths = IXNEVAN.SSP.Common.Settings.FileRoot.Split(',').Select(x => System.IO.Path.Combine(AssemblyHelper.AssemblyDirectory, x));
 
             var fileServerOptions = new FileServerOptions {EnableDirectoryBrowsing = true, FileSystem = new AggregateFileSystem(aggregatedPaths)};
 
@@ -135,11 +132,7 @@ namespace IXNEVAN.SSP.Web
 
             var containerBuilder = new ContainerBuilder();
 
-            containerBuilder.Register<ISharePointContext>(c => new SharePointContext(null)).InstancePerLifetimeScope();
-
             containerBuilder.Register<IDbContext>(c => new SspDbContext());
-
-            containerBuilder.RegisterType<CloudIntegrationClient>().As<ICloudIntegration>();
 
             containerBuilder.RegisterGeneric(typeof(EfRepository<>)).As(typeof(IRepository<>));
 
@@ -149,6 +142,7 @@ namespace IXNEVAN.SSP.Web
 
             foreach (var builder in Boostrappers.OrderByDescending(x => x.Order))
             {
+                Logger.Info("- Bootstrapper: " + builder.GetType().FullName);
                 builder.RegisterDependencies(containerBuilder);
             }
 
@@ -160,7 +154,7 @@ namespace IXNEVAN.SSP.Web
 
             var autofacResolver = new AutofacWebApiDependencyResolver(container);
 
-            httpConfiguration.EnableCors(new EnableCorsAttribute(Settings.CorsDomain, "*", "*"));
+            httpConfiguration.EnableCors(new EnableCorsAttribute(IXNEVAN.SSP.Common.Settings.CorsDomain, "*", "*"));
             httpConfiguration.DependencyResolver = autofacResolver;
 
             akkaSystem.AddDependencyResolver(resolver);
@@ -181,6 +175,7 @@ namespace IXNEVAN.SSP.Web
 
             foreach (var actorInitializer in Initializers.OrderByDescending(x => x.Order))
             {
+                Logger.Info("- Actor initializer: " + actorInitializer.GetType().FullName);
                 actorInitializer.RunAfterStartup(container.Resolve<IActorFactoryService>());
             }
 

@@ -63,7 +63,7 @@ namespace IXNEVAN.SSP.Web.Controllers
             versionResponse.spa = spaVersion;
             versionResponse.db = dbVersion;
 
-            return Request.CreateResponse(HttpStatusCode.OK, versionResponse);
+            return Request.CreateResponse(HttpStatusCode.OK, (object)versionResponse);
         }
     }
 }

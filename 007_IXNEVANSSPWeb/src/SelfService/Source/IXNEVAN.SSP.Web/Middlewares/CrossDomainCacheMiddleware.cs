@@ -1,5 +1,4 @@
 using Microsoft.Owin;
-using Microsoft.Owin.Infrastructure;
 using Owin;
 using System.Threading.Tasks;
 

@@ -1,0 +1,41 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using IXNEVAN.SSP.Web;
+using Owin;
+using Xunit;
+
+namespace IXNEVAN.SSP.Tests
+{
+    /// <summary>Starts the program as the host does: the real Startup on the app builder, served on a free 127.0.0.1 port.</summary>
+    public class ProgramFixture : IDisposable
+    {
+        private readonly HttpListenerServer _server;
+
+        public ProgramFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var appBuilder = new AppBuilder();
+            new Startup().Configuration(appBuilder);
+            _server = new HttpListenerServer(appBuilder.Build(), "http://127.0.0.1:" + port + "/");
+            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:" + port + "/"), Timeout = TimeSpan.FromMinutes(2) };
+        }
+
+        public HttpClient Client { get; }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+    }
+
+    [CollectionDefinition("program")]
+    public class ProgramCollection : ICollectionFixture<ProgramFixture>
+    {
+    }
+}
