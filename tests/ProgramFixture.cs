@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -19,6 +21,13 @@ namespace IXNEVAN.SSP.Tests
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+
+            // A fresh store for every run: the program keeps its data under dbhome, relative to the working folder.
+            var dbhome = ConfigurationManager.AppSettings["dbhome"];
+            if (Directory.Exists(dbhome))
+            {
+                Directory.Delete(dbhome, true);
+            }
 
             var appBuilder = new AppBuilder();
             new Startup().Configuration(appBuilder);

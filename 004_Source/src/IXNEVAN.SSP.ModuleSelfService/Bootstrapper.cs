@@ -18,48 +18,24 @@ using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Monitoring;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.QueueManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.SearchManager;
-using IXNEVAN.SSP.Module.SelfService.Integration.Actors.SharePointSync;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.TabularDataManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets;
-using IXNEVAN.SSP.Module.SelfService.Integration.Actors.UpdateNotification;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.UserManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Wait;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.BlobStore;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Custom;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Mail;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.UpdateTicket;
-using IXNEVAN.SSP.Module.SelfService.Services.Account;
-using IXNEVAN.SSP.Module.SelfService.Services.AccountForm;
-using IXNEVAN.SSP.Module.SelfService.Services.Resource;
-using IXNEVAN.SSP.Module.SelfService.Services.Crypto;
-using IXNEVAN.SSP.Module.SelfService.Services.CustomTab;
-using IXNEVAN.SSP.Module.SelfService.Services.Customer;
-using IXNEVAN.SSP.Module.SelfService.Services.Document;
-using IXNEVAN.SSP.Module.SelfService.Services.DynamicForm;
 using IXNEVAN.SSP.Module.SelfService.Services.EmployeeService;
-using IXNEVAN.SSP.Module.SelfService.Services.File;
 using IXNEVAN.SSP.Module.SelfService.Services.JavaScript;
-using IXNEVAN.SSP.Module.SelfService.Services.KeyValueService.Test;
-using IXNEVAN.SSP.Module.SelfService.Services.Log;
 using IXNEVAN.SSP.Module.SelfService.Services.Mail;
 using IXNEVAN.SSP.Module.SelfService.Services.MsgInOut;
-using IXNEVAN.SSP.Module.SelfService.Services.Notification;
 using IXNEVAN.SSP.Module.SelfService.Services.PdfGenerator;
-using IXNEVAN.SSP.Module.SelfService.Services.Security;
-using IXNEVAN.SSP.Module.SelfService.Services.Security.ActiveDirectory;
-using IXNEVAN.SSP.Module.SelfService.Services.Security.FGAD;
-using IXNEVAN.SSP.Module.SelfService.Services.StreamedXLSX;
-using IXNEVAN.SSP.Module.SelfService.Services.Subscription;
 using IXNEVAN.SSP.Module.SelfService.Services.Ticket;
-using IXNEVAN.SSP.Module.SelfService.Services.Timer;
-using IXNEVAN.SSP.Module.SelfService.Services.User;
-using IXNEVAN.SSP.Module.SelfService.Services.UserForm;
-using IXNEVAN.SSP.Module.SelfService.Services.UserRegistry;
-using IXNEVAN.SSP.Module.SelfService.Services.Watchdog;
 using IXNEVAN.SSP.Module.SelfService.Services.Workflow;
-using IXNEVAN.SSP.Module.SelfService.Services.WorkOrder;
-using IXNEVAN.SSP.Module.SelfService.Services.WorkTask;
-using IXNEVAN.SSP.Module.SelfService.Services.Account.ActiveDirectory;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using System.Web.Http;
@@ -79,7 +55,6 @@ namespace IXNEVAN.SSP.Module.SelfService
             builder.RegisterType<WorkflowService>().As<IWorkflowService>().InstancePerLifetimeScope();
             builder.RegisterType<MsgInOutService>().As<IMsgInOutService>().SingleInstance();
             builder.RegisterType<Services.Mail.MailLogService>().As<IOldMailLogService>().SingleInstance();
-            builder.RegisterType<Services.Task.TaskService>().As<Task.IOldTaskService>().SingleInstance();
             builder.RegisterType<Services.Ticket.TicketService>().As<IOldTicketService>().SingleInstance();
 
             builder.RegisterType<Services.Task.ActorTaskService>().As<Task.ITaskService>().SingleInstance();
@@ -103,7 +78,6 @@ namespace IXNEVAN.SSP.Module.SelfService
             builder.RegisterType<AzureSearchManagerActor>();
             builder.RegisterType<PermissionsManagerActor>();
             builder.RegisterType<MonitoringManagerActor>();
-            builder.RegisterType<SharePointSyncActor>();
             builder.RegisterType<WorkflowManagerActor>();
 
             builder.RegisterType<PdfGeneratorService>().As<IPdfGeneratorService>().InstancePerLifetimeScope();
@@ -124,7 +98,6 @@ namespace IXNEVAN.SSP.Module.SelfService
             builder.RegisterType<CreateMailMessageActor>();
             builder.RegisterType<ReadMsgInActor>();
 
-            builder.RegisterType<AccountFailedToCreateActor>();
             builder.RegisterType<CreateTaskActor>();
 
             builder.RegisterType<ConditionActor>();
@@ -136,6 +109,12 @@ namespace IXNEVAN.SSP.Module.SelfService
 
             builder.RegisterType<CustomCodeActor>();
             builder.RegisterType<UpdateTicketActor>();
+
+            builder.RegisterType<WakeupSchedulerActor>();
+            builder.RegisterType<SchedulerActor>();
+            builder.RegisterType<ScheduleObjectActor>();
+            builder.RegisterType<ScheduleNotifyActor>();
+            builder.RegisterType<ExchangeMailManagerActor>();
         }
 
         public int Order

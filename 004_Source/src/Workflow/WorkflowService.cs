@@ -2,25 +2,15 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 {
     using Akka.Actor;
     using IXNEVAN.SSP.Common;
-    using IXNEVAN.SSP.Data.SelfService.Extensions;
-    using IXNEVAN.SSP.Model.Api.Response;
-    using IXNEVAN.SSP.Model.Exceptions;
-    using IXNEVAN.SSP.Model.SelfService.Enums;
-    using IXNEVAN.SSP.Model.SelfService.Models;
-    using IXNEVAN.SSP.Model.SelfService.Models.Self;
-    using IXNEVAN.SSP.Model.SelfService.Models.SSP;
     using IXNEVAN.SSP.Module.SelfService.Integration.Actors;
     using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow;
     using IXNEVAN.SSP.Module.SelfService.Integration.Commands;
     using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Workflow;
-    using IXNEVAN.SSP.Services.Log;
-    using IXNEVAN.SSP.Services.Services.SelfService;
     using MongoDB.Bson;
     using Newtonsoft.Json;
     using System;
     using Akka.Pattern;
     using AkkaHelper;
-    using IXNEVAN.SSP.Common.Handlers;
     using IXNEVAN.SSP.Model;
     using System.Collections.Generic;
     using System.Data;
@@ -30,14 +20,11 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
     using System.IO;
     using System.Linq;
     using System.Net;
-    using RazorEngine;
-    using RazorEngine.Templating;
     using System.Security.Cryptography;
     using System.Text;
     using System.Web;
     using System.Threading;
     using System.Net.Http;
-    using IXNEVAN.SSP.Data.SelfService;
 
     public class WorkflowService : AbstractWorkflowService, IWorkflowService
     {

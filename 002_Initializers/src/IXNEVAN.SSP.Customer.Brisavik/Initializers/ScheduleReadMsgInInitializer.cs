@@ -3,7 +3,7 @@ using System.Configuration;
 using System.ComponentModel.Composition;
 using IXNEVAN.SSP.Common.Interfaces;
 using IXNEVAN.SSP.Common.Logging;
-using IXNEVAN.SSP.Module.SelfService.Integration.Actors.IMAPManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.ExchangeMailManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Scheduler;
@@ -15,7 +15,7 @@ namespace IXNEVAN.SSP.Customer.Brisavik.Initializers
     {
         public void RunAfterStartup(IActorFactoryService actorFactoryService)
         {
-            var iActorRef = actorFactoryService.CreateRootActor<IMAPActor>("ActorScheduler_IMAPActor");
+            var iActorRef = actorFactoryService.CreateRootActor<ExchangeMailManagerActor>("ActorScheduler_IMAPActor");
             var wakeupSchedulerActor = actorFactoryService.CreateRootActor<WakeupSchedulerActor>("ActorScheduler_WakeupSchedulerActor");
 
             Logger.Info($"Scheduled ReadMsgInCommand to run every 60 seconds.");

@@ -30,5 +30,9 @@ namespace IXNEVAN.SSP.Common
         public static IActorRef FileManager { get; set; }
         public static IActorRef UserManager { get; set; }
         public static IActorRef WorkflowManager { get; set; }
+        public static IActorRef FileStore { get; set; }
+        public static IActorRef SchedulerActor { get; set; }
+        public static IActorRef ScheduleObjectActor { get; set; }
+        public static IActorRef ScheduleNotifyActor { get; set; }
     }
 }

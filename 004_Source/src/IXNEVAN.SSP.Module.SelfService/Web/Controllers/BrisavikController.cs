@@ -11,7 +11,6 @@ using IXNEVAN.SSP.Module.SelfService.Integration.Commands.EntityManager;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
 using IXNEVAN.SSP.Module.SelfService.Services.Ticket;
 using IXNEVAN.SSP.Module.SelfService.Services.Task;
-using static IXNEVAN.SSP.Module.SelfService.Integration.Commands.LogManager.LogStatus;
 
 namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 {

@@ -54,11 +54,6 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Mail
         }
 
 
-        private string ProcessSubject(long ticketId, Model.MailTemplate template, string json)
-        {
-            return MailTemplateHelper.Render(ticketId, template.Subject, json);
-        }
-
 
         private Tuple<string,byte[]> [] ProcessAttachments(
             CreateMailMessageCommand2 topCmd,
@@ -84,11 +79,6 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Mail
                 }
             }
             return null;
-        }
-
-        private string ProcessBody(long ticketId, Model.MailTemplate template, string json)
-        {
-            return MailTemplateHelper.Render(ticketId, template.Body, json);
         }
 
 

@@ -28,7 +28,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.UpdateTicket
             Receive<UpdateTicketCommand>(cmd => HandleCondition(cmd));
         }
 
-        private void setAttribute(string json, Model.Domain.Ticket ticket, string attributeName, string val)
+        private void setAttribute(string json, global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket ticket, string attributeName, string val)
         {
             try
             {

@@ -3,7 +3,6 @@ using Akka.Actor;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Common.Interfaces;
 using IXNEVAN.SSP.Common.Logging;
-using IXNEVAN.SSP.Module.SelfService.Common;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Activity;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Custom;
@@ -24,7 +23,6 @@ using IXNEVAN.SSP.Services.Commands.Custom;
 using IXNEVAN.SSP.Services.Commands.UpdateTicket;
 using IXNEVAN.SSP.Services.Commands.Wait;
 using Newtonsoft.Json.Linq;
-using AkkaHelper = IXNEVAN.SSP.Module.SelfService.Common.AkkaHelper;
 
 namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow
 {

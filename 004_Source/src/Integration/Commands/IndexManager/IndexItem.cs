@@ -12,7 +12,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.IndexManager
         }
 
         public Object Id; // usually a long
-        public Object Properties { get; set; }
+        public dynamic Properties { get; set; }
 
         public DateTime Created { get; set; }
     }

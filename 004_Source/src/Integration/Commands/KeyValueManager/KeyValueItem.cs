@@ -10,7 +10,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.KeyValueManager
             Created = DateTime.Now;
         }
 
-        public Object Properties { get; set; }
+        public dynamic Properties { get; set; }
 
         public DateTime Created { get; set; }
     }

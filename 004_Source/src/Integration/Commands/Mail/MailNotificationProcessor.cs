@@ -78,7 +78,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Commands.Mail
                 {
                     var ticket = _ticketService.GetTicket(null, mailNotificationCmd.TicketId);
                     string json = ticket.Json;
-                    cond = _javaScriptService.ExecuteStatement<bool>(json, null, mailNotificationCmd.Activity.condition);
+                    cond = _javaScriptService.ExecuteStatement<bool>(json, null, mailNotificationCmd.Activity.condition, true);
                 }
 
                 if (cond)

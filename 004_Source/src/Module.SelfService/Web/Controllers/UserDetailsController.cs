@@ -24,7 +24,6 @@ using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TicketManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.LogManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.UserManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Workflow;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Common;
 using IXNEVAN.SSP.Module.SelfService.Services.Task;
 using IXNEVAN.SSP.Module.SelfService.Services.Ticket;
 using IXNEVAN.SSP.Module.SelfService.Services.MsgInOut;
@@ -35,8 +34,6 @@ using System.IO;
 using IXNEVAN.SSP.Model.Requests;
 using IXNEVAN.SSP.Model.Models;
 using IXNEVAN.SSP.Data.Interfaces;
-using IXNEVAN.SSP.Common.Storage;
-using IXNEVAN.SSP.Data.Repositories;
 using IXNEVAN.SSP.Common.Helpers;
 using IXNEVAN.SSP.Common.Logging;
 using Logger = IXNEVAN.SSP.Common.Logging.Logger;
@@ -546,7 +543,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
 			#endregion
 
-			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}));
+			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}, null, 0));
 			foreach(var ticket in queryResult.QueryResult)
 			{
 				if(!string.IsNullOrEmpty(ticket.Manager))
@@ -783,7 +780,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 		[HttpGet]
 		public JsonResult<object> FixSender(string id)
 		{
-			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}));
+			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}, null, 0));
 			foreach(var ticket in queryResult.QueryResult)
 			{
 				if(string.IsNullOrEmpty(ticket.RowUpdatedByStr))
@@ -796,7 +793,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 		[HttpGet]
 		public JsonResult<object> FixSender2(string id)
 		{
-			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}));
+			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}, null, 0));
 			foreach(var ticket in queryResult.QueryResult)
 			{
 				if(ticket.Id>=634 && ticket.Id<664)
@@ -810,7 +807,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 		[HttpGet]
 		public JsonResult<object> FixLocalHR(string id)
 		{
-			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}));
+			var queryResult = StaticAkkaHelper.AskSync<QueryTicketResult>(ActorSystemRefs.TicketManager, new QueryTicketCmd(new string[]{"admin"}, null, 0));
 			foreach(var ticket in queryResult.QueryResult)
 			{
                     dynamic json = JObject.Parse(ticket.Json);
@@ -857,7 +854,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
 			ActorSystemRefs.PermissionsManager.Tell(new IXNEVAN.SSP.Module.SelfService.Integration.Commands.PermissionsManager.AddPermissionCmd(username, "task",r1.Id, Integration.Commands.PermissionsManager.Permission.PermissionEnum.Write), ActorRefs.NoSender);
 
-			var task2 = Futures.Ask(ActorSystemRefs.TaskManager,new InsertTaskCmd(tk));
+			var task2 = Futures.Ask(ActorSystemRefs.TaskManager,new InsertTaskCmd(new Task(){Description=tk.Description}));
 			task2.Wait();
 			var r2 = task2.Result as InsertTaskResult;
 
@@ -883,7 +880,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 		public JsonResult<object> RunTest2(string id)
 		{
 			string type="ticket";
-			var task6 = Futures.Ask(ActorSystemRefs.PermissionsManager,new QueryPermissionsForUserCmd(type));
+			var task6 = Futures.Ask(ActorSystemRefs.PermissionsManager,new QueryPermissionsForUserCmd(type, new string[]{"u0009"}));
 			task6.Wait();
 			var r6 = task6.Result as QueryPermissionsForUserResult;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using IXNEVAN.SSP.AkkaHelper;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TabularDataManager;
 using IXNEVAN.SSP.Model.Models;

@@ -1,5 +1,4 @@
 using System.Web;
-using IXNEVAN.SSP.Model.JsonModel;
 
 namespace IXNEVAN.SSP.Module.SelfService.Helpers
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using IXNEVAN.SSP.Model.JsonModel;
 using IXNEVAN.SSP.Module.SelfService.Services.JavaScript;
 
 namespace IXNEVAN.SSP.Module.SelfService.Helpers

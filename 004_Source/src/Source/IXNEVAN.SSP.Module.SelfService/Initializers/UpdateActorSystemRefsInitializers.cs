@@ -2,11 +2,7 @@ using System;
 using System.Configuration;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Common.Interfaces;
-using IXNEVAN.SSP.Database;
-using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Audit;
-using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Authorization;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition;
-using IXNEVAN.SSP.Module.SelfService.Integration.Actors.ConfigManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileStore;
@@ -15,12 +11,12 @@ using IXNEVAN.SSP.Module.SelfService.Integration.Actors.KeyValueManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.LogManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.QueueManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.SearchManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.TabularDataManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.UserManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow;
-using Microsoft.Azure.Search.Models;
 using System.ComponentModel.Composition;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.AzureSearchManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.BlobStore;
@@ -47,6 +43,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Initializers
                 ActorSystemRefs.KeyValueFileStore = actorFactoryService.CreateRootActor<FileStoreActor>("ActorSystemRefs_FileStoreActor6");
                 ActorSystemRefs.LogFileStore = actorFactoryService.CreateRootActor<FileStoreActor>("ActorSystemRefs_FileStoreActor7");
                 ActorSystemRefs.UserFileStore = actorFactoryService.CreateRootActor<FileStoreActor>("ActorSystemRefs_FileStoreActor8");
+                ActorSystemRefs.FileStore = actorFactoryService.CreateRootActor<FileStoreActor>("ActorSystemRefs_FileStoreActor9");
             }
             else
             {
@@ -58,7 +55,9 @@ namespace IXNEVAN.SSP.Module.SelfService.Initializers
                 ActorSystemRefs.KeyValueFileStore = ActorSystemRefs.PermissionFileStore;
                 ActorSystemRefs.LogFileStore = ActorSystemRefs.PermissionFileStore;
                 ActorSystemRefs.UserFileStore = ActorSystemRefs.PermissionFileStore;
+                ActorSystemRefs.FileStore = ActorSystemRefs.PermissionFileStore;
             }
+            ActorSystemRefs.KeyValueManager = actorFactoryService.CreateRootActor<KeyValueManagerActor>("ActorSystemRefs_KeyValueManagerActor");
             ActorSystemRefs.QueueManager = actorFactoryService.CreateRootActor<QueueManagerActor>("ActorSystemRefs_QueueManagerActor");
             ActorSystemRefs.TabularDataManager = actorFactoryService.CreateRootActor<TabularDataManagerActor>("ActorSystemRefs_TabularDataManagerActor");
             ActorSystemRefs.TaskManager = actorFactoryService.CreateRootActor<TaskManagerActor>("ActorSystemRefs_TaskManagerActor");
@@ -67,10 +66,12 @@ namespace IXNEVAN.SSP.Module.SelfService.Initializers
             ActorSystemRefs.SearchManager = actorFactoryService.CreateRootActor<SearchManagerActor>("ActorSystemRefs_SearchManagerActor");
             ActorSystemRefs.AzureSearchManager = actorFactoryService.CreateRootActor<AzureSearchManagerActor>("ActorSystemRefs_AzureSearchManagerActor");
             ActorSystemRefs.PermissionsManager = actorFactoryService.CreateRootActor<PermissionsManagerActor>("ActorSystemRefs_PermissionsManagerActor");
-            ActorSystemRefs.KeyValueManager = actorFactoryService.CreateRootActor<KeyValueManagerActor>("ActorSystemRefs_KeyValueManagerActor");
             ActorSystemRefs.FileManager = actorFactoryService.CreateRootActor<FileManagerActor>("ActorSystemRefs_FileManagerActor");
             ActorSystemRefs.UserManager = actorFactoryService.CreateRootActor<UserManagerActor>("ActorSystemRefs_UserManagerActor");
             ActorSystemRefs.WorkflowManager = actorFactoryService.CreateRootActor<WorkflowManagerActor>("ActorSystemRefs_WorkflowManagerActor");
+            ActorSystemRefs.SchedulerActor = actorFactoryService.CreateRootActor<SchedulerActor>("ActorSystemRefs_SchedulerActor");
+            ActorSystemRefs.ScheduleObjectActor = actorFactoryService.CreateRootActor<ScheduleObjectActor>("ActorSystemRefs_ScheduleObjectActor");
+            ActorSystemRefs.ScheduleNotifyActor = actorFactoryService.CreateRootActor<ScheduleNotifyActor>("ActorSystemRefs_ScheduleNotifyActor");
         }
 
 

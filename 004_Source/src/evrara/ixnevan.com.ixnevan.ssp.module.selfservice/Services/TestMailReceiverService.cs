@@ -4,9 +4,6 @@ using IXNEVAN.SSP.Common.Logging;
 using IXNEVAN.SSP.Common.Exceptions;
 using IXNEVAN.SSP.Module.SelfService.Services.JavaScript;
 using Newtonsoft.Json.Linq;
-using IXNEVAN.SSP.Module.SelfService.Model.Interfaces;
-using evohtmltopdf;
-using IXNEVAN.SSP.Module.SelfService.Services.SharePoint;
 using global::IXNEVAN.SSP.Module.SelfService.Integration.Model;
 
 namespace IXNEVAN.SSP.Module.SelfService.Services.Mail

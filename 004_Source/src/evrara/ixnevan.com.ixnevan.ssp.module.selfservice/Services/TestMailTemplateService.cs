@@ -1,13 +1,7 @@
 using IXNEVAN.SSP.Common.Logging;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.SelfService;
 using IXNEVAN.SSP.Module.SelfService.Integration.Model;
-using IXNEVAN.SSP.Module.SelfService.Integration.Response.SelfService;
-using IXNEVAN.SSP.Module.SelfService.Services.SharePoint;
-using IXNEVAN.SSP.Services.MetaDataProvider.Commands;
-using IXNEVAN.SSP.Services.MetaDataProvider.Commands.ActiveDirectory;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using IXNEVAN.SSP.Module.SelfService.Model.Interfaces;
 
 namespace IXNEVAN.SSP.Module.SelfService.Services.Mail
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using Akka.Util;
 using Dapper;
-using IXNEVAN.SSP.Module.SelfService.Data.Contexts;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
 
 namespace IXNEVAN.SSP.Module.SelfService.Services.EmployeeService

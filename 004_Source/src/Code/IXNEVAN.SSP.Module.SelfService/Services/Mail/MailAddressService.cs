@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Autofac;
 using Dapper;
-using IXNEVAN.SSP.Module.SelfService.Data.Contexts;
 using IXNEVAN.SSP.Module.SelfService.Integration.Model;
 
 namespace IXNEVAN.SSP.Module.SelfService.Services.Mail

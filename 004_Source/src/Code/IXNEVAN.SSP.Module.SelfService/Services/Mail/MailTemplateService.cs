@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Dapper;
-using IXNEVAN.SSP.Module.SelfService.Data.Contexts;
 using IXNEVAN.SSP.Module.SelfService.Integration.Model;
 
 namespace IXNEVAN.SSP.Module.SelfService.Services.Mail

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dapper;
-using IXNEVAN.SSP.Module.SelfService.Data.Contexts;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
 using System.ComponentModel.Composition;
 

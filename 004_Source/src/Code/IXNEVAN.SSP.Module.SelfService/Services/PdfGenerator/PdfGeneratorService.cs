@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using EvoPdf.HtmlToPdf;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
 using IXNEVAN.SSP.Module.SelfService.Services.Ticket;
 

@@ -1,4 +1,3 @@
-using IXNEVAN.SSP.Security;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,6 @@ using Akka.Actor;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Common.Exceptions;
 using IXNEVAN.SSP.Common.Logging;
-using IXNEVAN.SSP.Module.SelfService.Factories;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.PermissionsManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Task;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TaskManager;

@@ -11,9 +11,7 @@ using IXNEVAN.SSP.Common.Exceptions;
 using IXNEVAN.SSP.Common.Helpers;
 using IXNEVAN.SSP.Model.Models;
 using IXNEVAN.SSP.Model.Requests;
-using IXNEVAN.SSP.Module.SelfService.Dal.Caching;
 using IXNEVAN.SSP.Module.SelfService.Helpers;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Emails;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Task;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Tickets;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
@@ -37,7 +35,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual void DeleteTicket(long ticketId, SharePointHeadersModel getSpRequestInfo)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
             var ticket = repository.GetById(ticketId);
             if (ticket == null)
                 throw new EntityNotFoundException<Model.Domain.Ticket>(ticketId);
@@ -46,7 +44,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual void SendTicketEvent(SharePointHeadersModel sharePointHeadersModel, long ticketId, string ticketEvent, string tenantKey, long taskId = 0)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
             var ticket = repository.GetById(ticketId);
             if (ticket == null)
                 throw new EntityNotFoundException<Model.Domain.Ticket>(ticketId);
@@ -110,7 +108,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         private Model.Domain.Ticket _SaveTicket(Model.Domain.Ticket ticket)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
 
             try
@@ -184,7 +182,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
             Model.Domain.Ticket returnTicket = null;
             try
             {
-                var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+                var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
                 JavaScriptSerializer js = new JavaScriptSerializer();
                 DocumentInfoRequest documentModel = js.Deserialize<DocumentInfoRequest>(jsonRequest.Document);
@@ -275,7 +273,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual string GetTicketExport(SharePointHeadersModel sharePointHeadersModel, long id)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             var ticket = repository.TableNoTracking.FirstOrDefault(x => x.Id == id);
 
@@ -289,7 +287,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual Model.Domain.Ticket GetTicket(SharePointHeadersModel sharePointHeadersModel, long id)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             var ticket = repository.TableNoTracking.FirstOrDefault(x => x.Id == id);
 
@@ -301,7 +299,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual List<Model.Domain.Ticket> GetDrafts(SharePointHeadersModel sphModel, int testMode)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             return repository.TableNoTracking.Where(x =>
                     x.RowCreatedBy.Equals(sphModel.Username, StringComparison.InvariantCultureIgnoreCase)
@@ -313,7 +311,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual List<Model.Domain.Ticket> GetWaiting(SharePointHeadersModel sphModel, int testMode)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             return repository.TableNoTracking.Where(x =>
                         x.RowCreatedBy.Equals(sphModel.Username, StringComparison.InvariantCultureIgnoreCase)
@@ -327,7 +325,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual List<Model.Domain.Ticket> GetSubmitted(SharePointHeadersModel sphModel, int testMode)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             return repository.TableNoTracking.Where(x =>
                      x.RowCreatedBy.Equals(sphModel.Username, StringComparison.InvariantCultureIgnoreCase)
@@ -340,7 +338,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual List<Model.Domain.Ticket> GetReview(SharePointHeadersModel sphModel, int testMode)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             return repository.TableNoTracking.Where(x =>
                      x.RowCreatedBy.Equals(sphModel.Username, StringComparison.InvariantCultureIgnoreCase)
@@ -352,7 +350,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Ticket
 
         public virtual List<Model.Domain.Ticket> GetApprovals(SharePointHeadersModel sphModel, int testMode)
         {
-            var repository = AutofacHelper.Container.Resolve<Data.Interfaces.IRepository<Model.Domain.Ticket>>();
+            var repository = AutofacHelper.Container.Resolve<global::IXNEVAN.SSP.Data.Interfaces.IRepository<Model.Domain.Ticket>>();
 
             return repository.TableNoTracking.Where(x =>
                      x.CurrentOwner.Equals(sphModel.Username, StringComparison.InvariantCultureIgnoreCase)

@@ -6,7 +6,6 @@ using IXNEVAN.SSP.Common.Logging;
 using Newtonsoft.Json;
 using MongoDB.Bson;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Workflow;
-using IXNEVAN.SSP.Module.SelfService.Integration.Requests.Workflow;
 using Newtonsoft.Json.Linq;
 using System.Threading;
 using MongoDB.Bson.Serialization.Serializers;
@@ -206,7 +205,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
             string arrayData = getPage(pageGuid, authToken, tenantGuid, baseUrl);
             if (string.IsNullOrEmpty(arrayData)) return null;
             var serializer = new BsonArraySerializer();
-            var reader = new JsonReader(arrayData);
+            var reader = new MongoDB.Bson.IO.JsonReader(arrayData);
             var context = BsonDeserializationContext.CreateRoot(reader);
             var pageBundle = serializer.Deserialize(context);
 
@@ -231,7 +230,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 
             if (string.IsNullOrEmpty(arrayData)) return null;
             var serializer = new BsonArraySerializer();
-            var reader = new JsonReader(arrayData);
+            var reader = new MongoDB.Bson.IO.JsonReader(arrayData);
             var context = BsonDeserializationContext.CreateRoot(reader);
             var dashboardBundle = serializer.Deserialize(context);
 
@@ -258,7 +257,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 
             if (string.IsNullOrEmpty(arrayData)) return null;
             var serializer = new BsonArraySerializer();
-            var reader = new JsonReader(arrayData);
+            var reader = new MongoDB.Bson.IO.JsonReader(arrayData);
             var context = BsonDeserializationContext.CreateRoot(reader);
             var pageBundle = serializer.Deserialize(context);
 

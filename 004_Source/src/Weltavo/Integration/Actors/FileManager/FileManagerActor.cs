@@ -229,7 +229,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager
             }
             else if (!string.IsNullOrEmpty(Url))
             {
-                var qry = new Model.Index.Query<object>();
+                var qry = new global::IXNEVAN.SSP.Module.SelfService.Model.Index.Query<object>();
                 qry.IsEqual("Url", Url);
 
                 var result = AkkaHelper.StaticAkkaHelper.AskSync<QueryIndexResult>(ActorSystemRefs.IndexManager, new QueryIndexCmd("attachedFiles", qry.query));
@@ -241,7 +241,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager
             }
             else if (TicketId != null)
             {
-                var qry = new Model.Index.Query<object>();
+                var qry = new global::IXNEVAN.SSP.Module.SelfService.Model.Index.Query<object>();
                 qry.IsEqual("TicketId", (long)TicketId);
 
                 var result = AkkaHelper.StaticAkkaHelper.AskSync<QueryIndexResult>(ActorSystemRefs.IndexManager, new QueryIndexCmd("attachedFiles", qry.query));

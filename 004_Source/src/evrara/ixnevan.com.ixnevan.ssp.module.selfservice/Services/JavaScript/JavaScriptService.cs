@@ -2,7 +2,6 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.JavaScript
 {
     using Common.Logging;
     using IXNEVAN.SSP.Services;
-    using Model.Interfaces;
     using Newtonsoft.Json.Linq;
     using System;
 

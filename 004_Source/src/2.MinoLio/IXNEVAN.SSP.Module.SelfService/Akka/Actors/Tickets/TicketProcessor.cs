@@ -2,14 +2,10 @@ using System;
 using Akka.Actor;
 using IXNEVAN.SSP.Common.Interfaces;
 using IXNEVAN.SSP.Common.Logging;
-using IXNEVAN.SSP.Common.Utils;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Activity;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.EmployeeInfo;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Mail;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Tickets;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Workflow;
-using IXNEVAN.SSP.Module.SelfService.Model.Einfo;
-using IXNEVAN.SSP.Module.SelfService.Model.Einfo.Domains;
 using IXNEVAN.SSP.Module.SelfService.Model.Enums;
 using IXNEVAN.SSP.Module.SelfService.Services.EmployeeService;
 using IXNEVAN.SSP.Module.SelfService.Services.Task;
@@ -18,12 +14,7 @@ using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Activity;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Task;
-using IXNEVAN.SSP.Module.SelfService.Integration.Composer;
-using IXNEVAN.SSP.Module.SelfService.Integration.Helpers;
-using IXNEVAN.SSP.Module.SelfService.Integration.Enums;
-using IXNEVAN.SSP.Module.SelfService.Model.DataBinders;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
-using IXNEVAN.SSP.Module.SelfService.Services.UnitOfWork;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -77,7 +68,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
 	    {
 	        // set user account data 
 	        var task = _taskService.GetTask(cmd.TaskId);
-	        var ticket = _ticketService.GetTicket(ticketId:task.TickeId);
+	        var ticket = _ticketService.GetTicket(null, task.TickeId);
 	        if (cmd.CmdType != (int)EnumActivityCommandType.ResetResendRegMessage)
 	        {
 	            dynamic json = JObject.Parse(ticket.Json);
@@ -90,7 +81,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
 
                 ticket.Json = json.ToString(Formatting.None);
 	            // save to db
-	            _ticketService.SaveTicket(ticket: ticket);
+	            _ticketService.SaveTicket(null, ticket);
 	        }
 
 	        // complete task
@@ -100,7 +91,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
 	    private void OnCreateEmploymentIdCommand(CreateEmploymentIdCommand cmd)
 	    {
 	        var task = _taskService.GetTask(cmd.TaskId);
-	        var ticket = _ticketService.GetTicket(ticketId: task.TickeId);
+	        var ticket = _ticketService.GetTicket(null, task.TickeId);
 
 	        dynamic json = JObject.Parse(ticket.Json);
 
@@ -123,7 +114,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
 
                 ticket.Json = json.ToString(Formatting.None);
                 // save to db
-                _ticketService.SaveTicket(ticket: ticket);
+                _ticketService.SaveTicket(null, ticket);
             }
 
 	        // complete task
@@ -174,7 +165,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
 		{
 			Logger.Debug(Self.Path.Name + ": OnReceive TicketEventCommand");
 
-			var ticket = _ticketService.GetTicket(ticketId: cmd.Id);
+			var ticket = _ticketService.GetTicket(null, cmd.Id);
 
             dynamic ticketJson = JObject.Parse(ticket.Json);
 
@@ -197,7 +188,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
                     // when hr complete then move ticket back to manager...
                     ticket.CurrentOwner = ticket.Manager;
                     ticket.WorkflowState = null; // restart workflow
-                    _ticketService.SaveTicket(ticket: ticket);
+                    _ticketService.SaveTicket(null, ticket);
                     _workflowActor.Tell(new ExecuteProcessCommand(ticket.Id.Value,null, ticket.WorkflowState, cmd.TenantKey));
                     break;
 
@@ -211,7 +202,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Tickets
 		            Logger.Info("registration_done, about to GenerateEmployeeNumber");
 
 					ticket.Status = TicketStatusEnum.Submitted;
-					_ticketService.SaveTicket(ticket: ticket);
+					_ticketService.SaveTicket(null, ticket);
 					_workflowActor.Tell(new ExecuteProcessCommand(ticket.Id.Value, null, ticket.WorkflowState, cmd.TenantKey));
                     break;
 

@@ -7,6 +7,9 @@ using IXNEVAN.SSP.Model.Models;
 using IXNEVAN.SSP.Model.Requests;
 
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands;
+using EntityManager = IXNEVAN.SSP.Module.SelfService.Integration.Commands.EntityManager;
+using FileManager = IXNEVAN.SSP.Module.SelfService.Integration.Commands.FileManager;
+using SearchManager = IXNEVAN.SSP.Module.SelfService.Integration.Commands.SearchManager;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
 
 using System;
@@ -56,7 +59,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
             }
 
 
-            ActorSystemRefs.EntityManager.Tell(new SearchManager.IndexEntityCmd(entityName, entity));
+            ActorSystemRefs.SearchManager.Tell(new SearchManager.IndexEntityCmd(entityName, entity));
         }
 
 

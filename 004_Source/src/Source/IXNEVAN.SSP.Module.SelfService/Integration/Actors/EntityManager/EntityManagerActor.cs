@@ -19,14 +19,14 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager
     public class EntityManagerActor : ReceiveActor
     {
         public const string CONST_NAME = "EntityManagerActor";
-        Dictionary<object, Model.Domain.Entity> store = null;
+        Dictionary<object, global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity> store = null;
         IMapper mapper = null;
         long LastId = 600;
         string actorKey = "entityManager";
 
         public EntityManagerActor()
         {
-            store = new Dictionary<object, Model.Domain.Entity>();
+            store = new Dictionary<object, global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity>();
 
             LastId = Int64.Parse(ConfigurationManager.AppSettings["FirstId"]);
 
@@ -36,7 +36,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager
 
             var config = new MapperConfiguration(cfg =>
             {
-                cfg.CreateMap<Model.Domain.Entity, Model.Domain.Entity>()
+                cfg.CreateMap<global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity, global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity>()
                     .ForMember(x => x.Json, opt => opt.Ignore());
             });
 
@@ -70,7 +70,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager
             }
         }
 
-        private dynamic getProperties(Model.Domain.Entity entity)
+        private dynamic getProperties(global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity entity)
         {
             dynamic obj = new System.Dynamic.ExpandoObject();
 
@@ -80,11 +80,11 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager
 
             return obj;
         }
-        void StoreEntity(string entityName, Model.Domain.Entity entity)
+        void StoreEntity(string entityName, global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity entity)
         {
             string idStr = entity.Id.ToString();
 
-            var entityJson = JsonConvert.SerializeObject(mapper.Map<Model.Domain.Entity>(entity));
+            var entityJson = JsonConvert.SerializeObject(mapper.Map<global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity>(entity));
 
             ActorSystemRefs.EntityFileStore.Tell(new SaveFileCmd(idStr, entityName, "entity", entityJson));
             ActorSystemRefs.EntityFileStore.Tell(new SaveFileCmd(idStr, entityName, "entityData", entity.Json));
@@ -102,12 +102,12 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager
         {
             return resultOK(r1) && resultOK(r2);
         }
-        Model.Domain.Entity GetEntity(string entityName, object id)
+        global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity GetEntity(string entityName, object id)
         {
             string idStr = id.ToString();
 
             string key = makeEntityKey(entityName, idStr);
-            Model.Domain.Entity e = null;
+            global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity e = null;
 
             if (!store.ContainsKey(key))
             {
@@ -116,7 +116,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager
 
                 if (resultOK(fileJsonResult, fileDataJsonResult))
                 {
-                    e = JsonConvert.DeserializeObject<Model.Domain.Entity>(fileJsonResult.Json);
+                    e = JsonConvert.DeserializeObject<global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity>(fileJsonResult.Json);
                     e.Json = fileDataJsonResult.Json;
 
                     store.Add(key, e);

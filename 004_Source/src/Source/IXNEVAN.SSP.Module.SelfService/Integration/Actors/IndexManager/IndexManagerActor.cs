@@ -17,7 +17,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.IndexManager
     {
         public const string CONST_NAME = "IndexManagerActor";
 
-        Dictionary<string, EntityIndexEngine<Model.Index.Entity>> indexCollections = null;
+        Dictionary<string, EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity>> indexCollections = null;
         Dictionary<string, IndexCollection> store = null;
 
         private class IndexCollection
@@ -43,7 +43,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.IndexManager
 
         public IndexManagerActor()
         {
-            indexCollections = new Dictionary<string, EntityIndexEngine<Model.Index.Entity>>();
+            indexCollections = new Dictionary<string, EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity>>();
             store = new Dictionary<string, IndexCollection>();
             Receive<UpsertIndexCmd>(cmd => HandleUpsertIndexCmd(cmd));
             Receive<QueryIndexCmd>(cmd => HandleQueryIndexCmd(cmd));
@@ -58,26 +58,26 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.IndexManager
             ActorSystemRefs.IndexFileStore.Tell(new SaveFileCmd(0, "index", collection, mlc.ToJson()));
         }
 
-        private EntityIndexEngine<Model.Index.Entity> GetIndexEngine(string collection)
+        private EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity> GetIndexEngine(string collection)
         {
             if (!indexCollections.ContainsKey(collection))
             {
-                EntityIndexEngine<Model.Index.Entity> eie = null;
+                EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity> eie = null;
                 var result = AkkaHelper.StaticAkkaHelper.AskSync<LoadFileResult>(ActorSystemRefs.IndexFileStore, new LoadFileCmd(collection, "index", "data", LoadFileCmd.FileType.Json));
                 if (result.Status == LoadFileResult.StatusEnum.OK)
                 {
-                    eie = JsonConvert.DeserializeObject<EntityIndexEngine<Model.Index.Entity>>(result.Json);
+                    eie = JsonConvert.DeserializeObject<EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity>>(result.Json);
                 }
                 else
                 {
-                    eie = new EntityIndexEngine<Model.Index.Entity>();
+                    eie = new EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity>();
                 }
                 indexCollections.Add(collection, eie);
             }
             return indexCollections[collection];
         }
 
-        private void SaveIndexEngine(string collection, EntityIndexEngine<Model.Index.Entity> eie)
+        private void SaveIndexEngine(string collection, EntityIndexEngine<global::IXNEVAN.SSP.Module.SelfService.Model.Index.Entity> eie)
         {
             string json = JsonConvert.SerializeObject(eie);
             ActorSystemRefs.IndexFileStore.Tell(new SaveFileCmd(collection, "index", "data", json));

@@ -1,4 +1,5 @@
 using Akka.Actor;
+using AkkaHelper;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Common.Logging;
 using IXNEVAN.SSP.Module.SelfService.Helpers;
@@ -6,7 +7,6 @@ using IXNEVAN.SSP.Module.SelfService.Integration.Commands.MonitoringManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TaskManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TicketManager;
 using IXNEVAN.SSP.Module.SelfService.Model.Enums;
-using IXNEVAN.SSP.Module.SelfService.Resources.Statics;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Monitoring
                 }
                 else
                 {
-                    List<Model.Domain.Task> invalidTask = taskResult.QueryResult.Where(t => t.Status != TaskStatusEnum.Approved).ToList();
+                    List<global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Task> invalidTask = taskResult.QueryResult.Where(t => t.Status != TaskStatusEnum.Approved).ToList();
                     invalidTask = invalidTask.Where(t => t.Status != TaskStatusEnum.Completed).ToList();
                     long[] ticketList = invalidTask.Select(t => t.TickeId).ToArray();
                     Logger.Warn("QueryTickets start");
@@ -62,7 +62,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Monitoring
                     }
                     else
                     {
-                        List<Model.Domain.Ticket> invalidTicket = ticketResult.QueryResult.Where(t => ticketList.Contains(t.Id.Value)).ToList();
+                        List<global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Ticket> invalidTicket = ticketResult.QueryResult.Where(t => ticketList.Contains(t.Id.Value)).ToList();
 
                     }
                     #endregion

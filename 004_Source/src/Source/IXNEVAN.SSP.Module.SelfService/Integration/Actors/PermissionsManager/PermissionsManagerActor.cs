@@ -2,8 +2,6 @@ using Akka.Actor;
 using AkkaHelper;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Common.Logging;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.AuditLog;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.File;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.FileStore;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.PermissionsManager;
 using System;
@@ -123,7 +121,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
         {
             var result = ActorSystemRefs.PermissionFileStore.AskSync<LoadFileResult>(new LoadFileCmd(userId, "user", collection, LoadFileCmd.FileType.Json));
             var key = generateKey(userId, collection);
-            var pfu = result.Status != LoadFileResult.StatusEnum.HasData ? new PermissionsForUser(userId, collection) : PermissionsForUser.create(result.Json);
+            var pfu = result.Status != LoadFileResult.StatusEnum.OK ? new PermissionsForUser(userId, collection) : PermissionsForUser.create(result.Json);
             this.userPermissionsStore[key] = pfu;
         }
 
@@ -131,7 +129,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
         {
             var result = ActorSystemRefs.PermissionFileStore.AskSync<LoadFileResult>(new LoadFileCmd(objectId, collection, "permission", LoadFileCmd.FileType.Json));
             var key = generateKey(objectId, collection);
-            var pfu = result.Status != LoadFileResult.StatusEnum.HasData ? new PermissionsForObject(objectId, collection) : PermissionsForObject.create(result.Json);
+            var pfu = result.Status != LoadFileResult.StatusEnum.OK ? new PermissionsForObject(objectId, collection) : PermissionsForObject.create(result.Json);
             this.objectPermissionsStore[key] = pfu;
         }
 

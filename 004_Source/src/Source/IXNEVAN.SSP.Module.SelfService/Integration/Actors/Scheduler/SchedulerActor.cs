@@ -42,11 +42,11 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler
                 partitionKey,
                 "scheduler",
                 "scheduler",
-                false
+                LoadFileCmd.FileType.Json
             ));
             task.Wait();
             LoadFileResult loadFileResult = task.Result as LoadFileResult;
-            if (loadFileResult.Status == Status.Success)
+            if (loadFileResult.Status == LoadFileResult.StatusEnum.OK)
             {
                 ScheduleStorage schedulerStorage = JsonConvert.DeserializeObject<ScheduleStorage>(loadFileResult.Json);
                 return schedulerStorage.Schedules;

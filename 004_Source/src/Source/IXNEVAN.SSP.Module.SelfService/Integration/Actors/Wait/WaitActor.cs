@@ -33,7 +33,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Wait
             statement.AppendLine("var taskDone = {};");
             statement.AppendLine("var taskApproved = {};");
             statement.AppendLine("var taskRejected = {};");
-            List<Model.Domain.Task> tasks = _taskService.GetByTicketId(null, ticketId);
+            List<global::IXNEVAN.SSP.Module.SelfService.Model.Domain.Task> tasks = _taskService.GetByTicketId(null, ticketId);
             foreach (var t in tasks)
             {
                 if (!String.IsNullOrEmpty(t.TaskKey))

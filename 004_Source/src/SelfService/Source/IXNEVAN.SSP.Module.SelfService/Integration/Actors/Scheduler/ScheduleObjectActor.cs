@@ -39,7 +39,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler
 
         private List<ScheduleOnceModel> loadSchedules(string id)
         {
-            var loadWorkflowSchedulesCmd = IXNEVAN.SSP.Common.ActorSystemRefs.FileStore.Ask(new LoadFileCmd(id, "scheduler", "scheduler", false), null);
+            var loadWorkflowSchedulesCmd = IXNEVAN.SSP.Common.ActorSystemRefs.FileStore.Ask(new LoadFileCmd(id, "scheduler", "scheduler", LoadFileCmd.FileType.Json), null);
             loadWorkflowSchedulesCmd.Wait();
             var result = loadWorkflowSchedulesCmd.Result as LoadFileResult;
             if (result.Status == LoadFileResult.StatusEnum.OK)

@@ -2,17 +2,12 @@ using Akka.Actor;
 using IXNEVAN.SSP.Common.Interfaces;
 using IXNEVAN.SSP.Common.Logging;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.ExchangeMailManager;
-using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Ticket;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Workflow;
-using IXNEVAN.SSP.Module.SelfService.Integration.Events.ExchangeMailManager;
-using IXNEVAN.SSP.Module.SelfService.Integration.Events.Ticket;
-using IXNEVAN.SSP.Module.SelfService.Integration.Events.Workflow;
 using IXNEVAN.SSP.Module.SelfService.Model.DataCookie;
 using IXNEVAN.SSP.Module.SelfService.Model.Domain;
 using IXNEVAN.SSP.Module.SelfService.Model.Enums;
 using IXNEVAN.SSP.Module.SelfService.Services.Task;
 using IXNEVAN.SSP.Services.Commands.UpdateTicket;
-using IXNEVAN.SSP.Services.Model.Requests;
 using Microsoft.Exchange.WebServices.Data;
 using System;
 using System.Collections.Generic;
@@ -80,7 +75,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager
                                 sak_id=sak_id.Replace(" -","");
 
 
-                                _updateTicketActor.Ask(new UpdateTicketCommand(task.TickeId, "caseNumber", sak_id)).Wait();
+                                _updateTicketActor.Ask(new UpdateTicketCommand(task.TickeId, null, new Workflow.WorkflowProcessModel { attribute = "caseNumber", value = sak_id }, 0)).Wait();
                             }
 
                             task.Status = TaskStatusEnum.Completed;
@@ -89,7 +84,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager
 
 
                             Logger.Debug("Sending task done." + task.TickeId + ":" + cookie.TaskId+":"+task.WorkflowState);
-                            _workflowActor.Tell(new TaskCompletedCommand(task.TickeId, cookie.TaskId, "MailTask", task.WorkflowState));
+                            _workflowActor.Tell(new TaskCompletedCommand(task.TickeId, cookie.TaskId, task.WorkflowState, "MailTask"));
                      
                             Logger.Debug("Task closed");
                         }
