@@ -4,6 +4,11 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using IXNEVAN.SSP.Web;
 using Owin;
 using Xunit;
@@ -36,6 +41,48 @@ namespace IXNEVAN.SSP.Tests
         }
 
         public HttpClient Client { get; }
+
+        /// <summary>GET, the answer as JSON (or null when the body is not JSON).</summary>
+        public async Task<JToken> Get(string path)
+        {
+            var body = await Client.GetStringAsync(path);
+            return string.IsNullOrEmpty(body) ? null : JToken.Parse(body);
+        }
+
+        public async Task<HttpResponseMessage> Post(string path, object body)
+        {
+            return await Client.PostAsync(path, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"));
+        }
+
+        public async Task<JToken> PostJson(string path, object body)
+        {
+            var response = await Post(path, body);
+            response.EnsureSuccessStatusCode();
+            return JToken.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        private Task<long[]> _demandes;
+
+        /// <summary>
+        /// Imports four demandes rows through UserDetails/ImportCharles (once): tickets "Pompe A", "Vanne B", "Tuyau C", "Joint D" of the import user.
+        /// </summary>
+        public Task<long[]> ImportDemandes()
+        {
+            return _demandes ?? (_demandes = ImportDemandesOnce());
+        }
+
+        private async Task<long[]> ImportDemandesOnce()
+        {
+            Directory.CreateDirectory("C:/temp");
+            File.WriteAllText("C:/temp/marc_data3.txt",
+                "1¤Pompe A¤achat¤2026-01-15¤2026-02-01¤Lyon¤Acme¤Pompe hydraulique¤no¤cdm¤af¤2026-01-20¤2026-01-25¤5¤motif¤1000¤Dr Martin¤10¤em¤x¤" +
+                "2¤Vanne B¤devis¤2026-02-10¤2026-03-01¤Paris¤Bolt SA¤Vanne¤no¤nf¤f¤2026-02-12¤2026-02-14¤2¤motif2¤2000¤Dr Durand¤20¤em2¤y¤" +
+                "3¤Tuyau C¤plans¤2026-03-10¤2026-04-01¤Lyon¤Acme¤Tuyau¤no¤qs¤af¤2026-03-12¤2026-03-14¤2¤motif3¤3000¤Dr Martin¤30¤em3¤z¤" +
+                "4¤Joint D¤achat¤2026-04-10¤2026-05-01¤Nantes¤Joints SARL¤Joint¤no¤cs¤af¤2026-04-12¤2026-04-14¤2¤motif4¤4000¤Dr Petit¤40¤em4¤w¤");
+            Assert.Equal("done", (string)await Get("api/UserDetails/ImportCharles/1"));
+            var drafts = await PostJson("api/Ticket/GetDrafts", new { Username = "nefabadmin6", testMode = 0 });
+            return new[] { "Pompe A", "Vanne B", "Tuyau C", "Joint D" }.Select(title => (long)drafts.Single(x => ((string)x["json"]).Contains(title))["id"]).ToArray();
+        }
 
         public void Dispose()
         {

@@ -14,7 +14,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
 
             foreach (var field in ((JObject)entity).Properties())
             {
-                export.AppendLine(field.Name + "=" + (field.Value.Type == JTokenType.String ? (string)field.Value : field.Value.ToString(Newtonsoft.Json.Formatting.None)));
+                export.AppendLine(field.Name + "=" + (field.Value is JValue ? (string)field.Value : field.Value.ToString(Newtonsoft.Json.Formatting.None)));
             }
 
             return export.ToString();
