@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using IXNEVAN.SSP.Common.Helpers;
 using IXNEVAN.SSP.Web;
 using Owin;
 using Xunit;
@@ -19,6 +20,8 @@ namespace IXNEVAN.SSP.Tests
     public class ProgramFixture : IDisposable
     {
         private readonly HttpListenerServer _server;
+        private readonly OutsideServices.WorkflowDesignerServer _designer;
+        private readonly OutsideServices.MailPickupServer _mail;
 
         public ProgramFixture()
         {
@@ -34,6 +37,12 @@ namespace IXNEVAN.SSP.Tests
                 Directory.Delete(dbhome, true);
             }
 
+            // The workflow designer stand-in, where the WorkflowServiceUrl setting points, serving the pages in pages/.
+            _designer = new OutsideServices.WorkflowDesignerServer(ConfigurationManager.AppSettings["WorkflowServiceUrl"], Path.Combine(AssemblyHelper.AssemblyDirectory, "pages"));
+
+            // The SMTP stand-in where <mailSettings> sends the mails: each one becomes an .eml file in mail/.
+            _mail = new OutsideServices.MailPickupServer(2525, MailFolder);
+
             var appBuilder = new AppBuilder();
             new Startup().Configuration(appBuilder);
             _server = new HttpListenerServer(appBuilder.Build(), "http://127.0.0.1:" + port + "/");
@@ -41,6 +50,8 @@ namespace IXNEVAN.SSP.Tests
         }
 
         public HttpClient Client { get; }
+
+        public static string MailFolder => Path.Combine(AssemblyHelper.AssemblyDirectory, "mail");
 
         /// <summary>GET, the answer as JSON (or null when the body is not JSON).</summary>
         public async Task<JToken> Get(string path)
@@ -58,7 +69,21 @@ namespace IXNEVAN.SSP.Tests
         {
             var response = await Post(path, body);
             response.EnsureSuccessStatusCode();
-            return JToken.Parse(await response.Content.ReadAsStringAsync());
+            var answer = await response.Content.ReadAsStringAsync();
+            return string.IsNullOrEmpty(answer) ? null : JToken.Parse(answer);
+        }
+
+        /// <summary>Asks again until the answer satisfies the condition (the actors work asynchronously), at most 30 s.</summary>
+        public static async Task<T> Eventually<T>(Func<Task<T>> ask, Func<T, bool> condition)
+        {
+            var deadline = DateTime.Now.AddSeconds(30);
+            var answer = await ask();
+            while (!condition(answer) && DateTime.Now < deadline)
+            {
+                await Task.Delay(200);
+                answer = await ask();
+            }
+            return answer;
         }
 
         private Task<long[]> _demandes;
@@ -87,6 +112,8 @@ namespace IXNEVAN.SSP.Tests
         public void Dispose()
         {
             _server.Dispose();
+            _designer.Dispose();
+            _mail.Dispose();
         }
     }
 

@@ -69,7 +69,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.LogManager
             try {
                 LogCollection mlc = LoadMailLogCollection(cmd.TicketId);
 
-                List<LogItem> data = mlc.Data;
+                List<LogItem> data = mlc.Data.ToList();
 
                 if (cmd.LogId.HasValue) {
                     data = data.Where(d => d.Id == cmd.LogId.Value).ToList();

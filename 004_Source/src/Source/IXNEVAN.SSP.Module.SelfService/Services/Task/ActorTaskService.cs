@@ -239,7 +239,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Task
             Logger.Warn("GetByTicketId start");
 
             string[] referentSearch = new string[] { };
-            string username = null;
+            string username = _admin;
             if (sharePointHeadersModel != null)
             {
                 username = sharePointHeadersModel.Username;

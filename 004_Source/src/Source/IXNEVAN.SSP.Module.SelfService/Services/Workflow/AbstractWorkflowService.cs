@@ -1,6 +1,7 @@
 using IXNEVAN.SSP.Common.Logging;
 using MongoDB.Bson;
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -37,7 +38,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
             {
                 return new TenantObject()
                 {
-                    baseUrl = "http://workflow-test.example/",
+                    baseUrl = ConfigurationManager.AppSettings["WorkflowServiceUrl"] ?? "http://workflow-test.example/",
                     userString = "Bralarix France\\admin1",
                     tenantGuid = "TEST-TENANT-GUID"
                 };
@@ -45,7 +46,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
             else
                 return new TenantObject()
             {
-                baseUrl = "http://workflow-prod.example/",
+                baseUrl = ConfigurationManager.AppSettings["WorkflowServiceUrl"] ?? "http://workflow-prod.example/",
                 userString = "Obnobex\\admin1",
                 tenantGuid = "PROD-TENANT-GUID"
             };

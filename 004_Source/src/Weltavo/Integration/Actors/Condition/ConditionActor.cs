@@ -90,6 +90,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition
             catch (Exception ex)
             {
                 Logger.Error(Self.Path.Name + ": Unhandled exception in ReadMsgInActor Handle", ex);
+                Sender.Tell("error", Self);
             }
 
         }

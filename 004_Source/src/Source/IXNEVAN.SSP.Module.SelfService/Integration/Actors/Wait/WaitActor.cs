@@ -55,10 +55,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Wait
                         statement.AppendLine("taskRejected[" + key + "] = true;");
                     }
                 }
-
-                statement.AppendLine("");
-                statement.AppendLine(waitUntil);
             }
+
+            statement.AppendLine("");
+            statement.AppendLine(waitUntil);
 
             return statement.ToString();
 
@@ -95,6 +95,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Wait
             catch (Exception ex)
             {
                 Logger.Error(Self.Path.Name + ": Unhandled exception in ReadMsgInActor Handle", ex);
+                Sender.Tell("error", Self);
             }
 
         }
