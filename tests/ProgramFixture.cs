@@ -32,9 +32,22 @@ namespace IXNEVAN.SSP.Tests
 
             // A fresh store for every run: the program keeps its data under dbhome, relative to the working folder.
             var dbhome = ConfigurationManager.AppSettings["dbhome"];
-            if (Directory.Exists(dbhome))
+            foreach (var folder in new[] { dbhome, MailFolder })
             {
-                Directory.Delete(dbhome, true);
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+
+            // The account commands in MariaDB (MsgInOut.sql) start empty too.
+            using (var connection = System.Data.Common.DbProviderFactories.GetFactory(ConfigurationManager.ConnectionStrings["SspDbContext"].ProviderName).CreateConnection())
+            {
+                connection.ConnectionString = ConfigurationManager.ConnectionStrings["SspDbContext"].ConnectionString;
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = "delete from MsgIn; delete from MsgOut;";
+                command.ExecuteNonQuery();
             }
 
             // The workflow designer stand-in, where the WorkflowServiceUrl setting points, serving the pages in pages/.

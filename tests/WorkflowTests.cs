@@ -8,6 +8,12 @@ using IXNEVAN.SSP.Model.Requests;
 using IXNEVAN.SSP.Module.SelfService.Services.Ticket;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Akka.Actor;
+using System.Collections.Generic;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Activity;
+using MsgIn = IXNEVAN.SSP.Module.SelfService.Model.Domain.MsgIn;
+using MsgOut = IXNEVAN.SSP.Module.SelfService.Model.Domain.MsgOut;
+using IXNEVAN.SSP.Module.SelfService.Services.MsgInOut;
 using Xunit;
 
 namespace IXNEVAN.SSP.Tests
@@ -23,12 +29,12 @@ namespace IXNEVAN.SSP.Tests
         }
 
         /// <summary>A ticket saved as the portal saves it: by ITicketService.SaveTicket, with the workflow page to run.</summary>
-        private static long SaveTicket(string workflowGuid, object entity)
+        private static long SaveTicket(string workflowGuid, object entity, string type = "onboarding")
         {
             var ticket = AutofacHelper.Container.Resolve<ITicketService>().SaveTicket(new JsonRequest
             {
                 Username = "u0010",
-                Document = JsonConvert.SerializeObject(new { Type = "onboarding", WorkflowGuid = workflowGuid, Username = "u0010", EventType = "" }),
+                Document = JsonConvert.SerializeObject(new { Type = type, WorkflowGuid = workflowGuid, Username = "u0010", EventType = "" }),
                 Entity = JsonConvert.SerializeObject(entity)
             }, new SharePointHeadersModel { Username = "u0010" }, "xxx");
             return ticket.Id.Value;
@@ -66,7 +72,7 @@ namespace IXNEVAN.SSP.Tests
             Assert.Equal("erik.employee@corp.example", mail.To.Mailboxes.Single().Address);
             Assert.Contains("Hej Anna.", mail.HtmlBody);
             Assert.Equal("Svar checklista.pdf", mail.Attachments.Single().ContentDisposition.FileName);
-            var log = await _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId);
+            var log = await ProgramFixture.Eventually(() => _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId), l => l.Any(x => (string)x["category"] == "mail"));
             Assert.Contains(log, x => (string)x["category"] == "mail");
             Assert.Contains(ticketId, (await _program.PostJson("api/Ticket/GetReview", new { Username = "u0009", testMode = 0 })).Select(x => (long)x["id"]));
 
@@ -81,6 +87,84 @@ namespace IXNEVAN.SSP.Tests
 
             log = await ProgramFixture.Eventually(() => _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId), l => l.Any(x => x["properties"].ToString() == "end"));
             Assert.Contains(log, x => x["properties"].ToString() == "debug");
+        }
+
+        private static IMsgInOutService MsgInOut => AutofacHelper.Container.Resolve<IMsgInOutService>();
+
+        /// <summary>The ReadMsgIn tick: the message the scheduler sends every 60 s.</summary>
+        private static void Tick()
+        {
+            AutofacHelper.Container.Resolve<ActorSystem>().ActorSelection("/user/ActorScheduler_ReadMsgInActor").Tell(new ReadMsgInCommand());
+        }
+
+        private async Task<long> RunUntilTask(string page, object entity, string type = "onboarding")
+        {
+            var ticketId = SaveTicket(page, entity, type);
+            await _program.PostJson("api/Ticket/SendTicketEvent", new { TicketId = ticketId, TicketEvent = "run", Username = "u0010" });
+            return ticketId;
+        }
+
+        private static readonly object Person = new
+        {
+            firstName = "Anna", lastName = "Berg", titleStr = "Engineer", companyStr = "Brisavik", company = 1, mainRole = 1, location = 1, typeOfEmployment = 1,
+            locationStr = "Oslo", mobilePhone = "+47 555", roleStr = "Developer", email = "anna@partner.example", usernameKey = "anna.b", endDate = "2027-01-31",
+            manager = new { UserKey = "CORP\\u0010" }
+        };
+
+        [Fact]
+        public async Task CustomStepsWriteTheAccountCommandsToMsgOut()
+        {
+            var commands = new List<MsgOut>();
+            foreach (var page in new[] { "wf-MsgOutCreateInternalUser", "wf-MsgOutCreateExternalUser", "wf-MsgOutEndUser" })
+            {
+                var ticketId = await RunUntilTask(page, Person);
+                var task = (await ProgramFixture.Eventually(() => Tasks(ticketId), t => t.Any())).Single();
+                Assert.Equal(2, (int)task["taskType"]);
+                var taskId = (int)task["id"];
+                commands.Add((await ProgramFixture.Eventually(() => Task.FromResult(MsgInOut.getNewMsgOut()), m => m.Any(x => x.TicketId == taskId))).Single(x => x.TicketId == taskId));
+            }
+
+            Assert.Equal(new int?[] { 1, 4, 2 }, commands.Select(x => x.Cmd));
+            Assert.Equal(new[] { "Anna", "Anna", "" }, commands.Select(x => x.FirstName));
+            Assert.Equal(new[] { "u0010", "u0010", "" }, commands.Select(x => x.Manager));
+            Assert.Equal("anna@partner.example", commands[1].ExternalEmail);
+            Assert.Equal("anna.b", commands[2].UserName);
+            Assert.StartsWith("2027-01-31", System.DateTime.Parse(commands[2].EndDate).ToString("yyyy-MM-dd"));
+        }
+
+        [Fact]
+        public async Task AnAnsweredAccountCommandGivesTheTicketItsAccountAndGoesOn()
+        {
+            var ticketId = await RunUntilTask("wf-MsgOutCreateInternalUser", Person);
+            var taskId = (int)(await ProgramFixture.Eventually(() => Tasks(ticketId), t => t.Any())).Single()["id"];
+            await ProgramFixture.Eventually(() => Task.FromResult(MsgInOut.GetUserCmdStatusByTicketId(taskId)), s => s != null);
+            var answer = MsgInOut.CreateMsgIn(new MsgIn { TicketId = taskId, UserName = "anna.berg", Email = "anna.berg@corp.example", Pwd = "s3cret", IntStatus = 2 });
+            var missing = MsgInOut.CreateMsgIn(new MsgIn { TicketId = 999999, UserName = "nobody", IntStatus = 2 });
+
+            var json = await ProgramFixture.Eventually(async () => { Tick(); return JObject.Parse((string)(await Ticket(ticketId))["json"]); }, j => j["username"] != null);
+
+            Assert.Equal("anna.berg", (string)json["username"]);
+            Assert.Equal("anna.berg@corp.example", (string)json["email"]);
+            Assert.Equal("s3cret", (string)json["password"]);
+            Assert.Equal(100, (int)(await Tasks(ticketId)).Single()["status"]);
+            await ProgramFixture.Eventually(() => _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId), l => l.Any(x => x["properties"].ToString() == "end"));
+            await ProgramFixture.Eventually(async () => { Tick(); await Task.Delay(100); return MsgInOut.getNewMsgIn(); }, m => !m.Any(x => x.Id == missing));
+            Assert.DoesNotContain(MsgInOut.getNewMsgIn(), x => x.Id == answer);
+
+            Assert.Equal("done", (string)await _program.Get("api/UserDetails/RestartDalle/" + answer));
+            Assert.Equal(2, MsgInOut.getNewMsgIn().Single(x => x.Id == answer).IntStatus);
+        }
+
+        [Fact]
+        public async Task AnOpenEmploymentIdTaskGivesTheTicketAnEmployeeNumber()
+        {
+            var ticketId = await RunUntilTask("wf-EmploymentId", Person, "new_employee");
+            await ProgramFixture.Eventually(() => Tasks(ticketId), t => t.Any());
+
+            var json = await ProgramFixture.Eventually(async () => { Tick(); return JObject.Parse((string)(await Ticket(ticketId))["json"]); }, j => j["employmentNumber"] != null);
+
+            Assert.Equal(10001, (int)json["employmentNumber"]);
+            Assert.Equal(100, (int)(await ProgramFixture.Eventually(() => Tasks(ticketId), t => (int)t.Single()["status"] == 100)).Single()["status"]);
         }
     }
 }

@@ -3,7 +3,9 @@ using System.Configuration;
 using System.ComponentModel.Composition;
 using IXNEVAN.SSP.Common.Interfaces;
 using IXNEVAN.SSP.Common.Logging;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Activity;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Activity;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.ExchangeMailManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Scheduler;
@@ -18,9 +20,13 @@ namespace IXNEVAN.SSP.Customer.Brisavik.Initializers
             var iActorRef = actorFactoryService.CreateRootActor<ExchangeMailManagerActor>("ActorScheduler_IMAPActor");
             var wakeupSchedulerActor = actorFactoryService.CreateRootActor<WakeupSchedulerActor>("ActorScheduler_WakeupSchedulerActor");
 
-            Logger.Info($"Scheduled ReadMsgInCommand to run every 60 seconds.");
+            var readMsgInActor = actorFactoryService.CreateRootActor<ReadMsgInActor>("ActorScheduler_ReadMsgInActor");
 
             var actorSystem = actorFactoryService.GetActorSystem();
+            actorSystem.Scheduler.ScheduleTellRepeatedly(TimeSpan.FromSeconds(60), TimeSpan.FromSeconds(60),
+                readMsgInActor, new ReadMsgInCommand(), null);
+            Logger.Info($"Scheduled ReadMsgInCommand to run every 60 seconds.");
+
             Logger.Info($"Scheduled WakeupSchedulerCmd to run every 60 seconds.");
             actorSystem.Scheduler.ScheduleTellRepeatedly(TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(60),
                 wakeupSchedulerActor, new WakeupSchedulerCmd(), null);
