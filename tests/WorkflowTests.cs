@@ -166,5 +166,71 @@ namespace IXNEVAN.SSP.Tests
             Assert.Equal(10001, (int)json["employmentNumber"]);
             Assert.Equal(100, (int)(await ProgramFixture.Eventually(() => Tasks(ticketId), t => (int)t.Single()["status"] == 100)).Single()["status"]);
         }
+
+        private async Task<JToken> Log(long ticketId)
+        {
+            return await _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId);
+        }
+
+        [Fact]
+        public async Task ConditionAndWaitEndTheWorkflowWhenNotMet()
+        {
+            var small = await RunUntilTask("wf-onboarding", new { title = "Bo", amount = 50 });
+            var waiting = await RunUntilTask("wf-wait", new { title = "Cy" });
+
+            var log = await ProgramFixture.Eventually(() => Log(small), l => l.Any(x => x["properties"] is JObject p && p["actor"]?.ToString() == "ConditionActor"));
+            Assert.True((bool)log.Last(x => x["properties"] is JObject p && p["actor"]?.ToString() == "ConditionActor")["properties"]["result"]);
+            Assert.Equal("checked", (string)JObject.Parse((string)(await Ticket(small))["json"])["stage"]);
+            await Task.Delay(2000);
+            Assert.Empty(await Tasks(small));
+            Assert.DoesNotContain(await Log(waiting), x => x["properties"].ToString() == "debug");
+        }
+
+        [Fact]
+        public async Task ARejectedApprovalEndsTheWorkflow()
+        {
+            var ticketId = await RunUntilTask("wf-onboarding", new { title = "Dag", amount = 500 });
+            var sign = (await ProgramFixture.Eventually(() => Tasks(ticketId), t => t.Any())).Single();
+            await _program.PostJson("api/Task/SendTaskEvent", new { TicketId = ticketId, TaskId = (long)sign["id"], TaskEvent = "closeTask" });
+            var approve = (await ProgramFixture.Eventually(() => Tasks(ticketId), t => t.Count() == 2)).Single(t => (string)t["title"] == "Approve");
+
+            await _program.PostJson("api/Task/SendTaskEvent", new { TicketId = ticketId, TaskId = (long)approve["id"], TaskEvent = "reject" });
+
+            await ProgramFixture.Eventually(() => Log(ticketId), l => l.Any(x => x["processGuid"].ToString() == "s08"));
+            Assert.Equal(90, (int)(await Tasks(ticketId)).Single(t => (string)t["title"] == "Approve")["status"]);
+            await Task.Delay(1000);
+            Assert.DoesNotContain(await Log(ticketId), x => x["properties"].ToString() == "debug");
+        }
+
+        [Fact]
+        public async Task TicketEventsSetTheStatusAndRunTheWorkflow()
+        {
+            var submitted = SaveTicket("wf-onboarding", new { title = "Ek", amount = 50 });
+            var reviewed = SaveTicket("wf-onboarding", new { title = "Fa", amount = 50 });
+
+            await _program.PostJson("api/Ticket/SendTicketEvent", new { TicketId = submitted, TicketEvent = "registration_done", Username = "u0010" });
+            await _program.PostJson("api/Ticket/SendTicketEvent", new { TicketId = reviewed, TicketEvent = "hr_done", Username = "u0010" });
+
+            var ticket = await ProgramFixture.Eventually(() => Ticket(submitted), t => JObject.Parse((string)t["json"])["stage"] != null);
+            Assert.Equal(30, (int)ticket["status"]);
+            ticket = await ProgramFixture.Eventually(() => Ticket(reviewed), t => JObject.Parse((string)t["json"])["stage"] != null);
+            Assert.Equal(20, (int)ticket["status"]);
+            Assert.Equal("u0010", (string)ticket["currentOwner"]);
+        }
+
+        [Fact]
+        public async Task RestartAndReplayRunTheStepsAgain()
+        {
+            var ticketId = await RunUntilTask("wf-replay", new { title = "Gun" });
+            var debug = new System.Func<JToken, int>(l => l.Count(x => x["properties"].ToString() == "debug"));
+            var log = await ProgramFixture.Eventually(() => Log(ticketId), l => debug(l) == 1 && l.Any(x => x["properties"].ToString() == "halt"));
+            Assert.DoesNotContain(log, x => x["properties"].ToString() == "end");
+
+            await _program.PostJson("api/Ticket/ReplayProcess", new { ticketId, logId = (int)log.First(x => x["properties"].ToString() == "debug")["id"] });
+            await ProgramFixture.Eventually(() => Log(ticketId), l => debug(l) == 2);
+            Assert.Equal("done", (string)await _program.Get("api/UserDetails/Restart?ticketId=" + ticketId + "&ticketEvent=run"));
+            Assert.Equal(3, debug(await ProgramFixture.Eventually(() => Log(ticketId), l => debug(l) == 3)));
+            Assert.Equal("done", (string)await _program.Get("api/UserDetails/RestartTicket?ticketId=" + ticketId));
+        }
     }
 }
