@@ -187,7 +187,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager
                     var row = runQuery(null, cmd.Url, null, null);
                     if(row.Count > 0) 
                     {
-                        Id = row.ElementAt(0) as long?;
+                        Id = Convert.ToInt64(row.ElementAt(0));
                     }
                 }
 
@@ -215,7 +215,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager
             {
                 Logger.Error(Self.Path.Name + ": Unhandled exception in " + CONST_NAME + " InsertLogCmd", ex);
 
-                Sender.Tell(new InsertFileResult("", InsertFileResult.StatusEnum.Error), Self);
+                Sender.Tell(new UpsertFileResult("", UpsertFileResult.StatusEnum.Error), Self);
             }
         }
 
@@ -289,7 +289,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager
             {
                 Logger.Error(Self.Path.Name + ": Unhandled exception in " + CONST_NAME + " QueryLogCmd", ex);
                 
-                Sender.Tell(new QueryIndexResult(null, QueryIndexResult.StatusEnum.Error), Self);
+                Sender.Tell(new QueryFileResult(null, QueryFileResult.StatusEnum.Error), Self);
             }
         }
 

@@ -379,6 +379,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
             }
 
+            entity.Json = myJ.ToString(Newtonsoft.Json.Formatting.None);
 
             return entity;
 
