@@ -29,7 +29,7 @@ namespace IXNEVAN.SSP.Tests
         }
 
         /// <summary>A ticket saved as the portal saves it: by ITicketService.SaveTicket, with the workflow page to run.</summary>
-        private static long SaveTicket(string workflowGuid, object entity, string type = "onboarding")
+        internal static long SaveTicket(string workflowGuid, object entity, string type = "onboarding")
         {
             var ticket = AutofacHelper.Container.Resolve<ITicketService>().SaveTicket(new JsonRequest
             {
