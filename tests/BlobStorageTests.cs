@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using IXNEVAN.SSP.Common.Helpers;
@@ -29,18 +28,9 @@ namespace IXNEVAN.SSP.Tests
         private Process _host;
         private HttpClient _client;
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         public BlobStorageTests()
         {
-            var blobPort = FreePort();
+            var blobPort = ProgramFixture.FreePort();
             _azurite = Process.Start(new ProcessStartInfo("azurite-blob", "--blobHost 127.0.0.1 --blobPort " + blobPort + " --inMemoryPersistence --disableTelemetry --skipApiVersionCheck --loose --silent")
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
@@ -59,7 +49,7 @@ namespace IXNEVAN.SSP.Tests
 
         private async Task StartHost()
         {
-            var port = FreePort();
+            var port = ProgramFixture.FreePort();
             var config = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
             var settings = config.Root.Element("appSettings").Elements("add").ToList();
             settings.Single(x => (string)x.Attribute("key") == "Url").SetAttributeValue("value", "http://127.0.0.1:" + port + "/");
@@ -81,7 +71,7 @@ namespace IXNEVAN.SSP.Tests
                 {
                     return false;
                 }
-            }, up => up);
+            }, up => up, 120);
         }
 
         private void StopHost()

@@ -25,10 +25,7 @@ namespace IXNEVAN.SSP.Tests
 
         public ProgramFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = FreePort();
 
             // A fresh store for every run: the program keeps its data under dbhome, relative to the working folder.
             var dbhome = ConfigurationManager.AppSettings["dbhome"];
@@ -64,6 +61,15 @@ namespace IXNEVAN.SSP.Tests
 
         public HttpClient Client { get; }
 
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public static string MailFolder => Path.Combine(AssemblyHelper.AssemblyDirectory, "mail");
 
         /// <summary>GET, the answer as JSON (or null when the body is not JSON).</summary>
@@ -86,10 +92,10 @@ namespace IXNEVAN.SSP.Tests
             return string.IsNullOrEmpty(answer) ? null : JToken.Parse(answer);
         }
 
-        /// <summary>Asks again until the answer satisfies the condition (the actors work asynchronously), at most 30 s.</summary>
-        public static async Task<T> Eventually<T>(Func<Task<T>> ask, Func<T, bool> condition)
+        /// <summary>Asks again until the answer satisfies the condition (the actors work asynchronously), at most 30 s or as said.</summary>
+        public static async Task<T> Eventually<T>(Func<Task<T>> ask, Func<T, bool> condition, int seconds = 30)
         {
-            var deadline = DateTime.Now.AddSeconds(30);
+            var deadline = DateTime.Now.AddSeconds(seconds);
             var answer = await ask();
             while (!condition(answer) && DateTime.Now < deadline)
             {
