@@ -2,6 +2,7 @@ using System;
 using Akka.Actor;
 using Akka.DI.Core;
 using IXNEVAN.SSP.Common.Interfaces;
+using IXNEVAN.SSP.Common.Logging;
 
 namespace IXNEVAN.SSP.Common
 {
@@ -22,6 +23,7 @@ namespace IXNEVAN.SSP.Common
 
         public IActorRef CreateRootActor<T>(string actorName)
         {
+            Logger.Info("- Root actor: " + actorName);
             return _actorSystem.ActorOf(_actorSystem.DI().Props(typeof(T)), actorName);
         }
 
