@@ -1,55 +1,43 @@
 // Stand-in for the Exchange Web Services client (Microsoft.Exchange.WebServices, not served; no Exchange server here):
 // the members ExchangeMailManagerActor calls. A mailbox's inbox is the folder of .eml files named by the appSetting
 // "ExchangeInboxFolder" (MimeKit reads them); a message deleted to Deleted Items moves to its "deleted" subfolder.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
 using MimeKit;
 
 namespace Microsoft.Exchange.WebServices.Data
 {
     public enum ExchangeVersion
     {
-        Exchange2007_SP1,
-        Exchange2010,
-        Exchange2010_SP1,
-        Exchange2010_SP2,
-        Exchange2013
+        Exchange2010
     }
 
-    [Flags]
-    public enum TraceFlags : long
+    public enum TraceFlags
     {
-        None = 0
+        None
     }
 
     public enum WellKnownFolderName
     {
-        Inbox,
-        DeletedItems
+        Inbox
     }
 
     public enum DeleteMode
     {
-        HardDelete,
-        SoftDelete,
         MoveToDeletedItems
     }
 
     public enum BasePropertySet
     {
-        IdOnly,
         FirstClassProperties
     }
 
     public enum MapiPropertyType
     {
-        Binary,
-        String
+        Binary
     }
 
     public abstract class ExchangeCredentials
@@ -60,37 +48,31 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public WebCredentials(string username, string password, string domain)
         {
-            Credentials = new NetworkCredential(username, password, domain);
         }
-
-        public NetworkCredential Credentials { get; }
     }
 
     public class ExchangeService
     {
         public ExchangeService(ExchangeVersion requestedServerVersion)
         {
-            RequestedServerVersion = requestedServerVersion;
         }
-
-        public ExchangeVersion RequestedServerVersion { get; }
 
         public TraceFlags TraceFlags { get; set; }
 
         public bool TraceEnabled { get; set; }
 
-        public Uri Url { get; set; }
+        public System.Uri Url { get; set; }
 
         public bool UseDefaultCredentials { get; set; }
 
         public ExchangeCredentials Credentials { get; set; }
 
-        /// <summary>The oldest messages of the folder first, at most the view's page size.</summary>
+        /// <summary>The oldest messages of the inbox folder first, at most the view's page size.</summary>
         public FindItemsResults<Item> FindItems(FolderId parentFolderId, ItemView view)
         {
             var folder = ConfigurationManager.AppSettings["ExchangeInboxFolder"];
             var files = Directory.Exists(folder) ? new DirectoryInfo(folder).GetFiles("*.eml").OrderBy(x => x.LastWriteTimeUtc).Take(view.PageSize) : Enumerable.Empty<FileInfo>();
-            return new FindItemsResults<Item>(files.Select(x => (Item)new EmailMessage(this, new ItemId(x.FullName))).ToList());
+            return new FindItemsResults<Item>(files.Select(x => (Item)new EmailMessage(new ItemId(x.FullName))).ToList());
         }
     }
 
@@ -98,23 +80,14 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public Mailbox(string smtpAddress)
         {
-            Address = smtpAddress;
         }
-
-        public string Address { get; }
     }
 
     public class FolderId
     {
         public FolderId(WellKnownFolderName folderName, Mailbox mailbox)
         {
-            FolderName = folderName;
-            Mailbox = mailbox;
         }
-
-        public WellKnownFolderName FolderName { get; }
-
-        public Mailbox Mailbox { get; }
     }
 
     public class ItemView
@@ -145,26 +118,15 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public ExtendedPropertyDefinition(int tag, MapiPropertyType mapiType)
         {
-            Tag = tag;
-            MapiType = mapiType;
         }
-
-        public int Tag { get; }
-
-        public MapiPropertyType MapiType { get; }
     }
 
+    /// <summary>The stand-in always reads a whole message, so the properties asked for change nothing.</summary>
     public class PropertySet
     {
         public PropertySet(BasePropertySet basePropertySet, IEnumerable<PropertyDefinitionBase> additionalProperties)
         {
-            BasePropertySet = basePropertySet;
-            AdditionalProperties = additionalProperties.ToList();
         }
-
-        public BasePropertySet BasePropertySet { get; }
-
-        public List<PropertyDefinitionBase> AdditionalProperties { get; }
     }
 
     public class MessageBody
@@ -184,24 +146,16 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class Item
     {
-        protected Item(ExchangeService service, ItemId id)
+        protected Item(ItemId id)
         {
-            Service = service;
             Id = id;
         }
 
-        public ExchangeService Service { get; }
-
         public ItemId Id { get; }
 
-        /// <summary>Removes the message from its folder (to the "deleted" subfolder unless hard deleted).</summary>
+        /// <summary>Moves the message out of the inbox, into its "deleted" subfolder.</summary>
         public void Delete(DeleteMode deleteMode)
         {
-            if (deleteMode == DeleteMode.HardDelete)
-            {
-                File.Delete(Id.UniqueId);
-                return;
-            }
             var deleted = Path.Combine(Path.GetDirectoryName(Id.UniqueId), "deleted");
             Directory.CreateDirectory(deleted);
             var target = Path.Combine(deleted, Path.GetFileName(Id.UniqueId));
@@ -212,7 +166,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class EmailMessage : Item
     {
-        internal EmailMessage(ExchangeService service, ItemId id) : base(service, id)
+        internal EmailMessage(ItemId id) : base(id)
         {
         }
 
@@ -223,7 +177,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public static EmailMessage Bind(ExchangeService service, ItemId id)
         {
             var message = MimeMessage.Load(id.UniqueId);
-            return new EmailMessage(service, id) { Subject = message.Subject, Body = new MessageBody(message.HtmlBody ?? message.TextBody) };
+            return new EmailMessage(id) { Subject = message.Subject, Body = new MessageBody(message.HtmlBody ?? message.TextBody) };
         }
 
         public static EmailMessage Bind(ExchangeService service, ItemId id, PropertySet propertySet)

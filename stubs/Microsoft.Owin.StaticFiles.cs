@@ -21,10 +21,6 @@ namespace Microsoft.Owin.FileSystems
 
         bool IsDirectory { get; }
 
-        string PhysicalPath { get; }
-
-        long Length { get; }
-
         Stream CreateReadStream();
     }
 
@@ -81,10 +77,6 @@ namespace Microsoft.Owin.FileSystems
             public string Name => _info.Name;
 
             public bool IsDirectory => _info is DirectoryInfo;
-
-            public string PhysicalPath => _info.FullName;
-
-            public long Length => (_info as FileInfo)?.Length ?? -1;
 
             public Stream CreateReadStream()
             {

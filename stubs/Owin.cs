@@ -23,17 +23,7 @@ namespace Owin
 
     public enum PipelineStage
     {
-        Authenticate,
-        PostAuthenticate,
-        Authorize,
-        PostAuthorize,
-        ResolveCache,
-        PostResolveCache,
-        MapHandler,
-        PostMapHandler,
-        AcquireState,
-        PostAcquireState,
-        PreHandlerExecute
+        MapHandler
     }
 
     public static class AppBuilderUseExtensions
@@ -318,18 +308,11 @@ namespace Microsoft.Owin
     /// <summary>An OWIN context over an environment dictionary.</summary>
     public class OwinContext : IOwinContext
     {
-        public OwinContext(IDictionary<string, object> environment) : this(environment, true)
-        {
-        }
-
-        internal OwinContext(IDictionary<string, object> environment, bool withRequestAndResponse)
+        public OwinContext(IDictionary<string, object> environment)
         {
             Environment = environment;
-            if (withRequestAndResponse)
-            {
-                Request = new OwinRequest(environment);
-                Response = new OwinResponse(environment);
-            }
+            Request = new OwinRequest(environment);
+            Response = new OwinResponse(environment);
         }
 
         public IDictionary<string, object> Environment { get; }
@@ -347,30 +330,30 @@ namespace Microsoft.Owin
 
     public class OwinRequest : IOwinRequest
     {
-        private readonly OwinContext _context;
+        private readonly IDictionary<string, object> _environment;
 
         public OwinRequest(IDictionary<string, object> environment)
         {
-            _context = new OwinContext(environment, false);
+            _environment = environment;
         }
 
-        public string Method => _context.Get<string>("owin.RequestMethod");
+        public string Method => (string)_environment["owin.RequestMethod"];
 
-        public string Path => _context.Get<string>("owin.RequestPath");
+        public string Path => (string)_environment["owin.RequestPath"];
 
-        public IHeaderDictionary Headers => _context.Get<IHeaderDictionary>("owin.RequestHeaders");
+        public IHeaderDictionary Headers => (IHeaderDictionary)_environment["owin.RequestHeaders"];
 
-        public Stream Body => _context.Get<Stream>("owin.RequestBody");
+        public Stream Body => (Stream)_environment["owin.RequestBody"];
 
-        public string RemoteIpAddress => _context.Get<string>("server.RemoteIpAddress");
+        public string RemoteIpAddress => (string)_environment["server.RemoteIpAddress"];
 
         public Uri Uri
         {
             get
             {
-                var query = _context.Get<string>("owin.RequestQueryString");
+                var query = (string)_environment["owin.RequestQueryString"];
                 var host = Headers.ContainsKey("Host") ? Headers["Host"][0] : "localhost";
-                return new Uri(_context.Get<string>("owin.RequestScheme") + "://" + host + _context.Get<string>("owin.RequestPathBase")
+                return new Uri((string)_environment["owin.RequestScheme"] + "://" + host + (string)_environment["owin.RequestPathBase"]
                     + Uri.EscapeUriString(Path) + (string.IsNullOrEmpty(query) ? "" : "?" + query));
             }
         }

@@ -15,9 +15,7 @@ namespace System.DirectoryServices.AccountManagement
 {
     public enum ContextType
     {
-        Machine,
-        Domain,
-        ApplicationDirectory
+        Domain
     }
 
     public class PrincipalContext : IDisposable
@@ -186,7 +184,7 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public class PrincipalSearchResult<T> : IEnumerable<T>, IDisposable
+    public class PrincipalSearchResult<T> : IEnumerable<T>
     {
         private readonly IEnumerable<T> _results;
 
@@ -198,14 +196,10 @@ namespace System.DirectoryServices.AccountManagement
         public IEnumerator<T> GetEnumerator() => _results.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public void Dispose()
-        {
-        }
     }
 
-    /// <summary>Query by example: the users whose set properties equal those of the filter.</summary>
-    public class PrincipalSearcher : IDisposable
+    /// <summary>Query by example: the users whose e-mail address is the filter's.</summary>
+    public class PrincipalSearcher
     {
         private readonly UserPrincipal _filter;
 
@@ -216,15 +210,9 @@ namespace System.DirectoryServices.AccountManagement
 
         public PrincipalSearchResult<Principal> FindAll()
         {
-            Func<string, string, bool> matches = (wanted, value) => wanted == null || string.Equals(wanted, value, StringComparison.OrdinalIgnoreCase);
             return new PrincipalSearchResult<Principal>(UserPrincipal.All(_filter.Context)
-                .Where(x => matches(_filter.EmailAddress, x.EmailAddress) && matches(_filter.SamAccountName, x.SamAccountName)
-                    && matches(_filter.GivenName, x.GivenName) && matches(_filter.Surname, x.Surname))
+                .Where(x => string.Equals(_filter.EmailAddress, x.EmailAddress, StringComparison.OrdinalIgnoreCase))
                 .ToList<Principal>());
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
