@@ -218,27 +218,38 @@ namespace Microsoft.Owin.Cors
 {
     public class CorsOptions
     {
-        /// <summary>Any origin, header and method, with credentials.</summary>
-        public static CorsOptions AllowAll => new CorsOptions();
+        public CorsPolicyProvider PolicyProvider { get; set; }
     }
 
-    /// <summary>Answers the origin it is asked from, and answers preflight requests itself.</summary>
+    public class CorsPolicyProvider
+    {
+        public Func<IOwinRequest, Task<System.Web.Cors.CorsPolicy>> PolicyResolver { get; set; }
+    }
+
+    /// <summary>Answers the origins the policy allows, and answers their preflight requests itself.</summary>
     public class CorsMiddleware : OwinMiddleware
     {
+        private readonly CorsOptions _options;
+
         public CorsMiddleware(OwinMiddleware next, CorsOptions options) : base(next)
         {
+            _options = options;
         }
 
         public override async Task Invoke(IOwinContext context)
         {
             string[] origin;
-            if (!context.Request.Headers.TryGetValue("Origin", out origin))
+            var policy = await _options.PolicyProvider.PolicyResolver(context.Request);
+            if (!context.Request.Headers.TryGetValue("Origin", out origin) || policy.AllowedOrigin(origin[0]) == null)
             {
                 await Next.Invoke(context);
                 return;
             }
-            context.Response.Headers["Access-Control-Allow-Origin"] = origin;
-            context.Response.Headers["Access-Control-Allow-Credentials"] = new[] { "true" };
+            context.Response.Headers["Access-Control-Allow-Origin"] = new[] { policy.AllowedOrigin(origin[0]) };
+            if (policy.SupportsCredentials)
+            {
+                context.Response.Headers["Access-Control-Allow-Credentials"] = new[] { "true" };
+            }
             string[] method;
             if (context.Request.Method == "OPTIONS" && context.Request.Headers.TryGetValue("Access-Control-Request-Method", out method))
             {

@@ -1,30 +1,64 @@
-// Stand-in for Microsoft.AspNet.WebApi.Cors (not served): EnableCorsAttribute and HttpConfiguration.EnableCors,
-// which add Access-Control-Allow-Origin to Web API answers for the origins the attribute allows.
+// Stand-in for Microsoft.AspNet.WebApi.Cors and Microsoft.AspNet.Cors (not served): EnableCorsAttribute, its CorsPolicy
+// and HttpConfiguration.EnableCors, which add Access-Control-Allow-Origin to Web API answers for the origins the policy allows.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web.Cors;
 using System.Web.Http.Cors;
+
+namespace System.Web.Cors
+{
+    public class CorsPolicy
+    {
+        public bool AllowAnyOrigin { get; set; }
+
+        public IList<string> Origins { get; } = new List<string>();
+
+        public bool SupportsCredentials { get; set; }
+
+        /// <summary>The Access-Control-Allow-Origin value for the origin, or null when the policy does not allow it.</summary>
+        public string AllowedOrigin(string origin)
+        {
+            if (AllowAnyOrigin)
+            {
+                return SupportsCredentials ? origin : "*";
+            }
+            return Origins.Contains(origin, StringComparer.OrdinalIgnoreCase) ? origin : null;
+        }
+    }
+}
 
 namespace System.Web.Http.Cors
 {
     public class EnableCorsAttribute : Attribute
     {
+        private readonly CorsPolicy _policy = new CorsPolicy();
+
         public EnableCorsAttribute(string origins, string headers, string methods)
         {
             if (string.IsNullOrEmpty(origins))
             {
                 throw new ArgumentNullException(nameof(origins));
             }
-            Origins = origins.Split(',').Select(x => x.Trim()).ToArray();
+            foreach (var origin in origins.Split(',').Select(x => x.Trim()))
+            {
+                if (origin == "*")
+                {
+                    _policy.AllowAnyOrigin = true;
+                }
+                else
+                {
+                    _policy.Origins.Add(origin);
+                }
+            }
         }
 
-        public string[] Origins { get; }
-
-        public bool Allows(string origin)
+        public Task<CorsPolicy> GetCorsPolicyAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            return Origins.Contains("*") || Origins.Contains(origin, StringComparer.OrdinalIgnoreCase);
+            return Task.FromResult(_policy);
         }
     }
 }
@@ -51,10 +85,11 @@ namespace System.Web.Http
             {
                 var response = await base.SendAsync(request, cancellationToken);
                 var origin = request.Headers.Contains("Origin") ? request.Headers.GetValues("Origin").First() : null;
-                if (origin != null && _policy.Allows(origin))
+                var allowed = origin == null ? null : (await _policy.GetCorsPolicyAsync(request, cancellationToken)).AllowedOrigin(origin);
+                if (allowed != null)
                 {
                     response.Headers.Remove("Access-Control-Allow-Origin");
-                    response.Headers.TryAddWithoutValidation("Access-Control-Allow-Origin", origin);
+                    response.Headers.TryAddWithoutValidation("Access-Control-Allow-Origin", allowed);
                 }
                 return response;
             }

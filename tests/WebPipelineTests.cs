@@ -32,7 +32,9 @@ namespace IXNEVAN.SSP.Tests
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("{\"a\":1}", await response.Content.ReadAsStringAsync());
             Assert.Equal("application/json", response.Content.Headers.ContentType.MediaType);
-            Assert.Equal("http://example.test", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
+            // CorsDomain "*": any origin, without credentials.
+            Assert.Equal("*", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
+            Assert.False(response.Headers.Contains("Access-Control-Allow-Credentials"));
             Assert.Contains("Origin", response.Headers.Vary);
             Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync("test/missing.json")).StatusCode);
             Assert.Contains("data.json", await _client.GetStringAsync("test/"));

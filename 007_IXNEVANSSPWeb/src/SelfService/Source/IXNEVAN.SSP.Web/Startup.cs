@@ -154,14 +154,15 @@ namespace IXNEVAN.SSP.Web
 
             var autofacResolver = new AutofacWebApiDependencyResolver(container);
 
-            httpConfiguration.EnableCors(new EnableCorsAttribute(IXNEVAN.SSP.Common.Settings.CorsDomain, "*", "*"));
+            var corsAttribute = new EnableCorsAttribute(IXNEVAN.SSP.Common.Settings.CorsDomain, "*", "*");
+            httpConfiguration.EnableCors(corsAttribute);
             httpConfiguration.DependencyResolver = autofacResolver;
 
             akkaSystem.AddDependencyResolver(resolver);
 
             appBuilder.UseCrossDomainCaching();
 
-            appBuilder.UseCors(CorsOptions.AllowAll);
+            appBuilder.UseCors(new CorsOptions { PolicyProvider = new CorsPolicyProvider { PolicyResolver = request => corsAttribute.GetCorsPolicyAsync(null, CancellationToken.None) } });
 
             appBuilder.UseFileServer(fileServerOptions);
 

@@ -56,7 +56,7 @@ namespace IXNEVAN.SSP.Web.Controllers
             dynamic spaVersion = new JObject();
 
             dynamic dbVersion = new JObject();
-            dbVersion.version = _dbContext.SqlQuery<string>("SELECT TOP 1 MigrationId FROM [__MigrationHistory]").ToList()[0];
+            dbVersion.version = _dbContext.SqlQuery<string>("SELECT TOP 1 MigrationId FROM [__MigrationHistory] ORDER BY MigrationId DESC").FirstOrDefault();
 
             dynamic versionResponse = new JObject();
             versionResponse.api = apiVersion;
