@@ -57,5 +57,13 @@ namespace IXNEVAN.SSP.Tests
                 Assert.Equal(LoadTaskResult.StatusEnum.OK, loadedTask.Status);
             }
         }
+
+        [Fact]
+        public void EntitiesWithoutAnIdAreEqualOnlyToThemselves()
+        {
+            var first = new Module.SelfService.Model.Domain.Task();
+            Assert.True(first != new Module.SelfService.Model.Domain.Task());
+            Assert.True(new Module.SelfService.Model.Domain.Task { Id = 7 } == new Module.SelfService.Model.Domain.Task { Id = 7 });
+        }
     }
 }

@@ -1,7 +1,10 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Akka.Actor;
+using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Common.Helpers;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Workflow;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -57,7 +60,9 @@ namespace IXNEVAN.SSP.Tests
 
             await PublishAndGet("Form", "form-hire", "form");
             var dashboard = await PublishAndGet("Dashboard", "dash-main", "dashboard");
-            var icon = dashboard.Single();
+            // Icons on one row (y 0 to 12) come in x order; an icon without properties is kept.
+            Assert.Equal(new[] { null, "hire", "leave", "apply" }, dashboard.Select(x => (string)x["id"]));
+            var icon = dashboard.Single(x => (string)x["id"] == "hire");
             Assert.Equal("hire", (string)icon["id"]);
             Assert.Equal("form-hire", (string)icon["formGuid"]);
             Assert.Equal("new_employee", (string)icon["form"]["type"]);
@@ -78,6 +83,19 @@ namespace IXNEVAN.SSP.Tests
             await _program.PostJson("api/Ticket/SendTicketEvent", new { TicketId = ticketId, TicketEvent = "run", Username = "u0010" });
 
             await ProgramFixture.Eventually(() => _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId), l => l.Any(x => x["properties"].ToString() == "debug"));
+        }
+
+        [Fact]
+        public async Task AFailedPublishPublishesNothingAndTheProgramGoesOn()
+        {
+            // The designer has no such page; without a tenant the download throws in the publishing thread.
+            Assert.Equal("done", (string)await _program.Get("api/UserDetails/PublishProcess/no-such-page?tenantKey=xxx&t=1"));
+            Assert.Equal("done", (string)await _program.Get("api/UserDetails/PublishProcess/no-such-page?tenantKey=&t=1"));
+            await Task.Delay(2000);
+
+            var stored = await ActorSystemRefs.WorkflowManager.Ask<QueryWorkflowResult>(new QueryWorkflowCmd("no-such-page"), System.TimeSpan.FromSeconds(30));
+            Assert.Equal(QueryWorkflowResult.StatusEnum.NotFound, stored.Status);
+            Assert.Equal("window.xnone = ", await _program.Client.GetStringAsync("api/UserDetails/GetView/xnone?view=no-such-view"));
         }
     }
 }

@@ -55,7 +55,9 @@ namespace IXNEVAN.SSP.Tests
             Assert.Equal("Erik", (string)info["FirstName"]);
             Assert.Equal("u0010", (string)info["managerKey"]);
             Assert.Equal("Maria Manager", (string)info["managerStr"]);
-            Assert.Equal("Dev User", (string)(await _program.Get("api/UserDetails/GetUserInfo/nobody"))["Name"]);
+            var unknown = await _program.Get("api/UserDetails/GetUserInfo/nobody");
+            Assert.Equal("Dev User", (string)unknown["Name"]);
+            Assert.DoesNotContain("admin", unknown["groups"].Select(g => (string)g));
             Assert.NotEmpty(await _program.Get("api/UserDetails/GetManagers/1"));
 
             Assert.Equal("u0009", (string)(await _program.Get("api/UserDetails/FindByEmail?email=erik.employee@corp.example"))["SamAccountName"]);
@@ -113,6 +115,10 @@ namespace IXNEVAN.SSP.Tests
             Assert.Equal("done", (string)await _program.Get("api/UserDetails/FixMAEN/1"));
             var tasks = await ActorSystemRefs.PermissionsManager.Ask<QueryPermissionsForUserResult>(new QueryPermissionsForUserCmd("task", new[] { "u0011" }), TimeSpan.FromSeconds(30));
             Assert.Equal(new long[] { 630, 639, 651, 691, 760, 764, 766, 856, 912 }, tasks.QueryResult.Select(x => x.Item1).OrderBy(x => x));
+
+            // Removing a ticket's permissions (as deleting it does) clears the ticket's own record too.
+            await ActorSystemRefs.PermissionsManager.Ask<RemovePermissionResult>(new RemovePermissionCmd("ticket", managed), TimeSpan.FromSeconds(30));
+            Assert.Empty((await ActorSystemRefs.PermissionsManager.Ask<QueryPermissionsOnObjectResult>(new QueryPermissionsOnObjectCmd("ticket", managed), TimeSpan.FromSeconds(30))).QueryResult);
         }
 
         [Fact]
@@ -127,6 +133,22 @@ namespace IXNEVAN.SSP.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, (await _program.Client.GetAsync("api/Admin/ClearLog")).StatusCode);
 
             Assert.Equal("done", (string)await _program.Get("api/UserDetails/SendEmailTest"));
+            // With an account the mail goes to port 25, where nothing listens: the answer tells the account is set, not what it is.
+            SetSetting("SmtpAddress", "127.0.0.1");
+            SetSetting("SmtpUsername", "mailer");
+            SetSetting("SmtpPassword", "s3cret");
+            try
+            {
+                var failed = await _program.Get("api/UserDetails/SendEmailTest");
+                Assert.Contains("SmtpException", (string)failed["error"]);
+                Assert.Equal(new[] { "set", "set" }, new[] { (string)failed["u"], (string)failed["p"] });
+            }
+            finally
+            {
+                SetSetting("SmtpAddress", "");
+                SetSetting("SmtpUsername", "");
+                SetSetting("SmtpPassword", "");
+            }
             Assert.Equal("done", (string)await _program.Get("api/UserDetails/TestInformIXNEVAN/1"));
             var to = await ProgramFixture.Eventually(() => Task.FromResult(Directory.GetFiles(ProgramFixture.MailFolder).Select(f => MimeKit.MimeMessage.Load(f).To.Mailboxes.First().Address).ToList()),
                 m => m.Contains("support@vendor.example"));

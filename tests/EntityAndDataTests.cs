@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Akka.Actor;
 using IXNEVAN.SSP.Common;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.FileManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.KeyValueManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.SearchManager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -60,6 +61,29 @@ namespace IXNEVAN.SSP.Tests
             var missing = await _program.PostJson("api/Entity/GetEntity", new { Id = "nobody", Type = "talent_review" });
             Assert.Equal("talent_review", (string)missing["documentType"]);
             Assert.Equal("nobody", (string)JObject.Parse((string)missing["json"])["id"]);
+        }
+
+        private async Task<JObject> EntityJson(string id)
+        {
+            return JObject.Parse((string)(await _program.PostJson("api/Entity/GetEntity", new { Id = id, Type = "talent_review" }))["json"]);
+        }
+
+        [Fact]
+        public async Task DocumentsWithoutAnIdAreAddedAndWithOneUpdatedKeepingTheirTags()
+        {
+            var tags = new[] { new { text = "Mine" } };
+            Assert.Equal("OK", (string)await SaveEntity("talent_review", null, new { title = "Sam, NAV developer", tags }));
+            var lastId = await ActorSystemRefs.KeyValueManager.Ask<QueryKeyValueResult>(new QueryKeyValueCmd("entityManager"), TimeSpan.FromSeconds(30));
+            var id = (string)JToken.FromObject((object)lastId.QueryResult.Properties)["LastId"];
+            Assert.Equal("Sam, NAV developer", (string)(await EntityJson(id))["title"]);
+
+            Assert.Equal("OK", (string)await SaveEntity("talent_review", id, new { title = "Sam, NAV architect", tags }));
+            var json = await EntityJson(id);
+            Assert.Equal("Sam, NAV architect", (string)json["title"]);
+            Assert.Equal(new[] { "Mine" }, json["tags"].Select(t => (string)t["text"]));
+
+            var malformed = await _program.Post("api/Entity/SaveEntity", new { Username = "u0009", Document = "{}", Entity = "{" });
+            Assert.Equal(System.Net.HttpStatusCode.InternalServerError, malformed.StatusCode);
         }
 
         [Fact]

@@ -109,6 +109,7 @@ namespace IXNEVAN.SSP.Tests
 
         /// <summary>
         /// Imports four demandes rows through UserDetails/ImportCharles (once): tickets "Pompe A", "Vanne B", "Tuyau C", "Joint D" of the import user.
+        /// The first row is short and ends with a line break.
         /// </summary>
         public Task<long[]> ImportDemandes()
         {
@@ -119,7 +120,7 @@ namespace IXNEVAN.SSP.Tests
         {
             Directory.CreateDirectory("C:/temp");
             File.WriteAllText("C:/temp/marc_data3.txt",
-                "1¤Pompe A¤achat¤2026-01-15¤2026-02-01¤Lyon¤Acme¤Pompe hydraulique¤no¤cdm¤af¤2026-01-20¤2026-01-25¤5¤motif¤1000¤Dr Martin¤10¤em¤x¤" +
+                "1¤Pompe A¤achat¤2026-01-15¤2026-02-01¤Lyon¤Acme¤Pompe hydraulique¤no¤cdm¤af¤2026-01-20¤2026-01-25¤5¤motif¤1000¤Dr Martin¤10¤em\r\n¤" +
                 "2¤Vanne B¤devis¤2026-02-10¤2026-03-01¤Paris¤Bolt SA¤Vanne¤no¤nf¤f¤2026-02-12¤2026-02-14¤2¤motif2¤2000¤Dr Durand¤20¤em2¤y¤" +
                 "3¤Tuyau C¤plans¤2026-03-10¤2026-04-01¤Lyon¤Acme¤Tuyau¤no¤qs¤af¤2026-03-12¤2026-03-14¤2¤motif3¤3000¤Dr Martin¤30¤em3¤z¤" +
                 "4¤Joint D¤achat¤2026-04-10¤2026-05-01¤Nantes¤Joints SARL¤Joint¤no¤cs¤af¤2026-04-12¤2026-04-14¤2¤motif4¤4000¤Dr Petit¤40¤em4¤w¤");

@@ -11,6 +11,8 @@ using Newtonsoft.Json.Linq;
 using Akka.Actor;
 using System.Collections.Generic;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.Activity;
+using IXNEVAN.SSP.Module.SelfService.Integration.Commands.FileManager;
+using IXNEVAN.SSP.Common;
 using MsgIn = IXNEVAN.SSP.Module.SelfService.Model.Domain.MsgIn;
 using MsgOut = IXNEVAN.SSP.Module.SelfService.Model.Domain.MsgOut;
 using IXNEVAN.SSP.Module.SelfService.Services.MsgInOut;
@@ -87,6 +89,20 @@ namespace IXNEVAN.SSP.Tests
 
             log = await ProgramFixture.Eventually(() => _program.Get("api/MailLog/GetByTicketId?ticketId=" + ticketId), l => l.Any(x => x["properties"].ToString() == "end"));
             Assert.Contains(log, x => x["properties"].ToString() == "debug");
+        }
+
+        [Fact]
+        public async Task AMailStepSendsEachOfItsAttachments()
+        {
+            foreach (var name in new[] { "one.txt", "two.txt" })
+            {
+                await ActorSystemRefs.FileManager.Ask<UpsertFileResult>(new UpsertFileCmd(name, "txt", new byte[] { 1 }, "https://portal.example/" + name), System.TimeSpan.FromSeconds(30));
+            }
+
+            await RunUntilTask("wf-attachments", new { title = "Ola" });
+
+            var mail = (await ProgramFixture.Eventually(() => Task.FromResult(Mails()), m => m.Any(x => x.Subject == "Files Ola"))).Single(x => x.Subject == "Files Ola");
+            Assert.Equal(new[] { "one.txt", "two.txt" }, mail.Attachments.Select(a => a.ContentDisposition.FileName));
         }
 
         private static IMsgInOutService MsgInOut => AutofacHelper.Container.Resolve<IMsgInOutService>();
@@ -176,13 +192,17 @@ namespace IXNEVAN.SSP.Tests
         public async Task ConditionAndWaitEndTheWorkflowWhenNotMet()
         {
             var small = await RunUntilTask("wf-onboarding", new { title = "Bo", amount = 50 });
+            var big = await RunUntilTask("wf-onboarding", new { title = "Al", amount = 5000 });
             var waiting = await RunUntilTask("wf-wait", new { title = "Cy" });
 
             var log = await ProgramFixture.Eventually(() => Log(small), l => l.Any(x => x["properties"] is JObject p && p["actor"]?.ToString() == "ConditionActor"));
             Assert.True((bool)log.Last(x => x["properties"] is JObject p && p["actor"]?.ToString() == "ConditionActor")["properties"]["result"]);
+            log = await ProgramFixture.Eventually(() => Log(big), l => l.Any(x => x["properties"] is JObject p && p["actor"]?.ToString() == "ConditionActor"));
+            Assert.True((bool)log.Last(x => x["properties"] is JObject p && p["actor"]?.ToString() == "ConditionActor")["properties"]["result"]);
             Assert.Equal("checked", (string)JObject.Parse((string)(await Ticket(small))["json"])["stage"]);
             await Task.Delay(2000);
             Assert.Empty(await Tasks(small));
+            Assert.Empty(await Tasks(big));
             Assert.DoesNotContain(await Log(waiting), x => x["properties"].ToString() == "debug");
         }
 
@@ -216,6 +236,13 @@ namespace IXNEVAN.SSP.Tests
             ticket = await ProgramFixture.Eventually(() => Ticket(reviewed), t => JObject.Parse((string)t["json"])["stage"] != null);
             Assert.Equal(20, (int)ticket["status"]);
             Assert.Equal("u0010", (string)ticket["currentOwner"]);
+
+            // "clean" deletes the ticket's tasks: they are not found any more.
+            var cleaned = await RunUntilTask("wf-onboarding", new { title = "Gro", amount = 500 });
+            var sign = (await ProgramFixture.Eventually(() => Tasks(cleaned), t => t.Any())).Single();
+            Assert.Equal("Sign", (string)(await _program.Get("api/Task/GetTask/" + sign["id"]))["title"]);
+            await _program.PostJson("api/Ticket/SendTicketEvent", new { TicketId = cleaned, TicketEvent = "clean", Username = "u0010" });
+            Assert.Equal(JTokenType.Null, (await ProgramFixture.Eventually(() => _program.Get("api/Task/GetTask/" + sign["id"]), t => t.Type == JTokenType.Null)).Type);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace IXNEVAN.SSP.Model
 
         private static bool IsTransient(BaseDomainEntity obj)
         {
-            return obj != null && Equals(obj.Id, 0L);
+            return obj != null && (obj.Id == null || Equals(obj.Id, 0L));
         }
 
         private Type GetUnproxiedType()

@@ -2,6 +2,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 {
     using Akka.Actor;
     using IXNEVAN.SSP.Common;
+    using IXNEVAN.SSP.Common.Logging;
     using IXNEVAN.SSP.Module.SelfService.Integration.Actors;
     using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow;
     using IXNEVAN.SSP.Module.SelfService.Integration.Commands;
@@ -45,10 +46,17 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
         }
        public static void PublishProcessRun(string id, string tenantKey)
         {
-            WorkflowService wfs = new WorkflowService();
-            WFContext wc = wfs.DownloadWorkflow(id, tenantKey);
+            try
+            {
+                WorkflowService wfs = new WorkflowService();
+                WFContext wc = wfs.DownloadWorkflow(id, tenantKey);
 
-            ActorSystemRefs.WorkflowManager.Tell(new UpsertWorkflowCmd(id, wc));
+                ActorSystemRefs.WorkflowManager.Tell(new UpsertWorkflowCmd(id, wc));
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("Error in PublishProcessRun", ex);
+            }
         }
         // End static
 
@@ -250,6 +258,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    throw;
                 }
             }
             return getPageResult;

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using IXNEVAN.SSP.Common;
+using IXNEVAN.SSP.Common.Logging;
 using IXNEVAN.SSP.Model.Models;
 using OfficeOpenXml;
 using IXNEVAN.SSP.Module.SelfService.Integration.Commands.TabularDataManager;
@@ -260,7 +261,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
             }
             catch (Exception e)
             {
-                return null;
+                Logger.Error("Error in GetExport", e);
+                return Request.CreateResponse(HttpStatusCode.InternalServerError);
             }
         }
     }

@@ -215,7 +215,6 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
             var logItem = _mailLogService.GetLogItem(jsonRequest.ticketId, jsonRequest.logId);
             if (logItem != null)
             {
-                logItem.ProcessGuid = "3a346ade-be78-4b0c-8644-2be982dc62c2";
                 if (!String.IsNullOrEmpty(logItem.ProcessGuid))
                 {
                     _ticketService.ReplayProcess(jsonRequest.ticketId, logItem.ProcessGuid, guid);

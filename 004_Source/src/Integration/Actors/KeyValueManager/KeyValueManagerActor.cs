@@ -41,8 +41,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.KeyValueManager
             
             if (fr.Status == LoadFileResult.StatusEnum.OK) {
                 mlc = KeyValueCollection.FromJson(fr.Json);
-            } else {
+            } else if (fr.Status == LoadFileResult.StatusEnum.NotFound) {
                 mlc = new KeyValueCollection();
+            } else {
+                throw new Exception("Can not load the key " + key);
             }
 
             store[key] = mlc;

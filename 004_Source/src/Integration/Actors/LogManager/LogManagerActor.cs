@@ -41,8 +41,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.LogManager
             
             if (fr.Status == LoadFileResult.StatusEnum.OK) {
                 mlc = LogCollection.FromJson(fr.Json);
-            } else {
+            } else if (fr.Status == LoadFileResult.StatusEnum.NotFound) {
                 mlc = new LogCollection();
+            } else {
+                throw new Exception("Can not load the log of " + ticketId);
             }
 
             store[ticketId] = mlc;

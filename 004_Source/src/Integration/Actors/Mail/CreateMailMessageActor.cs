@@ -69,14 +69,16 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Mail
 
             if (attachments != null)
             {
+                var files = new System.Collections.Generic.List<Tuple<string, byte[]>>();
                 foreach (string _attachment in attachments)
                 {
                     QueryFileResult result = ActorSystemRefs.FileManager.AskSync<QueryFileResult>(new QueryFileCmd(_attachment, true));
                     if (result.Status == QueryFileResult.StatusEnum.OK)
                     {
-                        return result.QueryResult.Select(f => new Tuple<string, byte[]>(f.Name, f.Data)).ToArray();
+                        files.AddRange(result.QueryResult.Select(f => new Tuple<string, byte[]>(f.Name, f.Data)));
                     }
                 }
+                return files.ToArray();
             }
             return null;
         }

@@ -39,8 +39,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.UserManager
 
             if (fr.Status == LoadFileResult.StatusEnum.OK) {
                 uo = UserObject.FromJson(fr.Json);
-            } else {
+            } else if (fr.Status == LoadFileResult.StatusEnum.NotFound) {
                 uo = new UserObject();
+            } else {
+                throw new Exception("Can not load the user " + username);
             }
 
             store[username] = uo;

@@ -36,8 +36,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                             if (iconJObj != null)
                             {
                                 Point p = ParserHelper.SafeGetPoint(iconJObj);
-                                double groupOn = rows.Keys.Where(d => Math.Abs(d - p.Y) < 16).FirstOrDefault();
-                                if (groupOn > 0)
+                                double groupOn = rows.Keys.Where(d => Math.Abs(d - p.Y) < 16).DefaultIfEmpty(double.NaN).First();
+                                if (!double.IsNaN(groupOn))
                                 {
                                     rows[groupOn].Add(iconJObj);
                                 }
@@ -53,7 +53,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 
                 foreach (double yVal in rows.Keys.OrderBy(k => k))
                 {
-                    foreach (JObject columnJObj in rows[yVal].OrderBy(o1 => o1.GetValue("x").ToObject<double>()))
+                    foreach (JObject columnJObj in rows[yVal].OrderBy(o1 => o1.Value<double>("x")))
                     {
                         dashboard.Add(columnJObj);
                     }

@@ -31,8 +31,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                         case "FlowFormField":
                            var columnJObj = parseColumn(shape);
                            Point p = ParserHelper.SafeGetPoint(columnJObj);
-                           double groupOn = rows.Keys.Where(d => System.Math.Abs(d - p.Y) < 16).FirstOrDefault();
-                            if (groupOn > 0)
+                           double groupOn = rows.Keys.Where(d => System.Math.Abs(d - p.Y) < 16).DefaultIfEmpty(double.NaN).First();
+                            if (!double.IsNaN(groupOn))
                             {
                                 rows[groupOn].Add(columnJObj);
                             }
@@ -49,7 +49,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                 JArray columns = new JArray();
                 foreach (double yVal in rows.Keys.OrderBy(k => k))
                 {
-                    foreach (JObject columnJObj in rows[yVal].OrderBy(o1 => o1.GetValue("x").ToObject<double>()))
+                    foreach (JObject columnJObj in rows[yVal].OrderBy(o1 => o1.Value<double>("x")))
                     {
                         columns.Add(columnJObj);
                     }

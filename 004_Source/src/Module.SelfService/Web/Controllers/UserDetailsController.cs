@@ -745,7 +745,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
 					foreach(Task ts in tasks) {
 						List<string> users=new List<string>();
-						string[] ooo = ts.AssignedTo.Split(';');
+						string[] ooo = ts.AssignedTo?.Split(';') ?? new string[0];
 						foreach(string o in ooo) {
 							users.Add(fixUser(o));
 						}
@@ -1139,8 +1139,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 			{
 				MyData o=new MyData();
 				o.error=ex.ToString();
-				o.u= _.smtpUsername;
-				o.p=_.smtpPassword;
+				o.u= string.IsNullOrEmpty(_.smtpUsername) ? "" : "set";
+				o.p= string.IsNullOrEmpty(_.smtpPassword) ? "" : "set";
 				o.help=_.help;
 				return Json((object)(o));
 			}
@@ -1366,7 +1366,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 			else
 			{
 				userInfoResult userInfo = new userInfoResult(){
-					groups=new string[]{"admin","SP Selfservice HR"},
+					groups=groups.ToArray(),
 					managerKey="",
 					managerStr="",
 					FirstName="Dev",

@@ -31,8 +31,11 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
                 if (outValue == null)
                 {
                     outValue = createFunction.Invoke();
-                    localCache.Set(key, outValue, absolutExpiration);
-                    localCache.Set(key + Cache_Expiration_Suffix, absolutExpiration, absolutExpiration);
+                    if (outValue != null)
+                    {
+                        localCache.Set(key, outValue, absolutExpiration);
+                        localCache.Set(key + Cache_Expiration_Suffix, absolutExpiration, absolutExpiration);
+                    }
                 }
 
                 if (outValue != null)
@@ -51,7 +54,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
             {
 
                 var localCache = MemoryCache.Default;
-                var meme = localCache.AddOrGetExisting(key, entity, absolutExpiration);
+                localCache.Set(key, entity, absolutExpiration);
                 localCache.Set(key + Cache_Expiration_Suffix, absolutExpiration, absolutExpiration);
                 return entity;
             }

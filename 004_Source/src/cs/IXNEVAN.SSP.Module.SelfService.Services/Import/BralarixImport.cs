@@ -184,7 +184,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Import {
 				}
 
 				ix++;
-				if (ix == 20 || l.EndsWith("\r\n")) { // row is done
+				if (ix == 20 || item0.EndsWith("\r\n")) { // row is done
 					if (hasTitle) {
 						jarray.Add(item);	// end of title is end of row
 					}

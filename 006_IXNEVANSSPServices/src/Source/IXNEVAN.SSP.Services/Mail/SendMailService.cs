@@ -90,10 +90,13 @@ namespace IXNEVAN.SSP.Services.Mail
             if (from != null)
                 mailMessage.From = from;
 
-            foreach (var r in to)
-                mailMessage.To.Add(r);
+            if (!string.IsNullOrEmpty(forceTo))
+                mailMessage.To.Add(this.forceTo);
+            else
+                foreach (var r in to)
+                    mailMessage.To.Add(r);
 
-            var client = new SmtpClient();
+            var client = smtpServer == null ? new SmtpClient() : new SmtpClient(smtpServer);
             return client.SendMailAsync(mailMessage);
         }
     }

@@ -97,7 +97,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.BlobStore
                         System.Threading.Thread.Sleep(50);
                         archived.FetchAttributes();
                     }
-                    blob.Delete();
+                    if (archived.CopyState.Status == CopyStatus.Success)
+                    {
+                        blob.Delete();
+                    }
                 }
             }
             catch (Exception ex)

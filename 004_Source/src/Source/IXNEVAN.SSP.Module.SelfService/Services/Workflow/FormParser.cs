@@ -594,7 +594,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 
                 JObject o = null;
                 JObject cascade = null;
-                if ( tabShape != null && tabShape != null)                
+                if ( pageWithTabs != null && tabShape != null)                
                 {
                     o = new JObject();                    
                     cascade = new JObject();                    
@@ -691,7 +691,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                 
 
                 JObject o = null;
-                if (groupShape != null && groupShape != null)
+                if (pageWithTabs != null && groupShape != null)
                 {
                     o = new JObject();
 

@@ -73,7 +73,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition
                     var taskJson = getTaskJson(cmd.PreviousTaskId);
                     var taskJObject = JObject.Parse(taskJson);
 
-                    hasExit = !_javaScriptService.ExecuteBoolStatement(ticketJObject, taskJObject, cmd.ContinueCondition, true);
+                    hasExit = hasExit || !_javaScriptService.ExecuteBoolStatement(ticketJObject, taskJObject, cmd.ContinueCondition, true);
                 }
 
                 ActorSystemRefs.LogManager.Tell(new InsertLogCmd(cmd.TicketId, new LogItem("workflow", cmd.ProcessGuid, new { action = "executeActivity", actor = CONST_NAME, previousTaskId = cmd.PreviousTaskId, result = hasExit, continueCondition = cmd.ContinueCondition, endCondition = cmd.EndCondition })));

@@ -89,7 +89,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
                     createdBy = jsonRequest.Agent;
                 }
 
-                if (userGuid == null)
+                if (userGuid != null && GetEntityById(document.Type, null, userGuid) != null)
                 {
                     IXNEVAN.SSP.Module.SelfService.Model.Domain.Entity entity = GetEntityById(document.Type, null,
                         userGuid);
@@ -115,7 +115,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
                         entity.DocumentType = document.Type;
 
 
-                        UpdateEntity(document.Type, Username, entity);
+                        UpdateEntity(document.Type, userGuid.ToString(), entity);
                     }
                 }
                 else
@@ -152,10 +152,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
             {
                 Logger.Warn("SaveEntity exception");
                 Logger.Fatal(e.ToString(), e);
-                return Request.CreateResponse(HttpStatusCode.OK, e.ToString());
+                return Request.CreateResponse(HttpStatusCode.InternalServerError);
             }
 
-            return null;
+            return Request.CreateResponse(HttpStatusCode.OK, "OK");
         }
 
         [HttpPost]
@@ -231,7 +231,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
             
             dynamic newJ = Newtonsoft.Json.Linq.JObject.Parse(tags);
 
-            myJ.tags = newJ.a;
+            if (myJ.tags == null)
+            {
+                myJ.tags = newJ.a;
+            }
 
             entity.Json = myJ.ToString(Newtonsoft.Json.Formatting.None);
 

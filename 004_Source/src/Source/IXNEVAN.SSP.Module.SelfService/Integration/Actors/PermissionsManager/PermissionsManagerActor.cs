@@ -121,7 +121,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
         {
             var result = ActorSystemRefs.PermissionFileStore.AskSync<LoadFileResult>(new LoadFileCmd(userId, "user", collection, LoadFileCmd.FileType.Json));
             var key = generateKey(userId, collection);
-            var pfu = result.Status != LoadFileResult.StatusEnum.OK ? new PermissionsForUser(userId, collection) : PermissionsForUser.create(result.Json);
+            var pfu = result.Status == LoadFileResult.StatusEnum.NotFound ? new PermissionsForUser(userId, collection) : PermissionsForUser.create(result.Json);
             this.userPermissionsStore[key] = pfu;
         }
 
@@ -129,7 +129,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
         {
             var result = ActorSystemRefs.PermissionFileStore.AskSync<LoadFileResult>(new LoadFileCmd(objectId, collection, "permission", LoadFileCmd.FileType.Json));
             var key = generateKey(objectId, collection);
-            var pfu = result.Status != LoadFileResult.StatusEnum.OK ? new PermissionsForObject(objectId, collection) : PermissionsForObject.create(result.Json);
+            var pfu = result.Status == LoadFileResult.StatusEnum.NotFound ? new PermissionsForObject(objectId, collection) : PermissionsForObject.create(result.Json);
             this.objectPermissionsStore[key] = pfu;
         }
 
@@ -237,6 +237,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
                     var pfu = getPermissionsForUser(userId, cmd.Collection);
                     RemovePermission(pfu, cmd.ObjectId, permission);
                 }
+                pfo.Permissions.Clear();
+                storePfo(pfo);
                 Sender.Tell(new RemovePermissionResult(RemovePermissionResult.StatusEnum.OK));
 
 

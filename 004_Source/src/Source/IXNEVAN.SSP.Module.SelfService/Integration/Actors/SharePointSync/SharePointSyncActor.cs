@@ -70,8 +70,9 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.SharePointSync
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(Self.Path.Name + ": Unhandled exception in SharePointSyncActor GetFileFromSharePoint", ex);
             }
         }
 

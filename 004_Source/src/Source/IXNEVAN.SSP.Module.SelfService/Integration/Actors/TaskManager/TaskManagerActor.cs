@@ -58,6 +58,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition
                     }
                     foreach (var item in array)
                     {
+                        this.store.Remove(item);
                         ActorSystemRefs.TaskFileStore.Tell(new DeleteFileCmd(item, "task", "data"));
                         ActorSystemRefs.IndexManager.Tell(new DeleteIndexCmd("task", item));
                     }

@@ -113,6 +113,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.AutomationPowerShell
             catch (Exception ex)
             {
                 Logger.Error(Self.Path.Name + ": Unhandled exception in AutomationPowerShellActor Handle", ex);
+                Sender.Tell("error", Self);
             }
         }
     }

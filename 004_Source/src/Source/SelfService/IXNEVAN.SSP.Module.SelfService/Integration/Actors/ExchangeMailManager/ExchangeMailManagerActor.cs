@@ -126,7 +126,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager
                     service.TraceEnabled = false;
                     service.Url = new System.Uri("https://mail.corp.example/EWS/Exchange.asmx");
                     service.UseDefaultCredentials = false;
-                    service.Credentials = new WebCredentials("EXCHANGE_USERNAME", "EXCHANGE_PASSWORD","CORP");
+                    service.Credentials = new WebCredentials(ConfigurationManager.AppSettings["ExchangeUsername"], ConfigurationManager.AppSettings["ExchangePassword"],"CORP");
 
                     FolderId Inbox = new FolderId(WellKnownFolderName.Inbox, new Mailbox("selfservice.internal@corp.example"));
                     FindItemsResults<Item> findResults = service.FindItems(Inbox, new ItemView(200));
