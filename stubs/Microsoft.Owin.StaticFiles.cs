@@ -246,10 +246,6 @@ namespace Microsoft.Owin.Cors
                 return;
             }
             context.Response.Headers["Access-Control-Allow-Origin"] = new[] { policy.AllowedOrigin(origin[0]) };
-            if (policy.SupportsCredentials)
-            {
-                context.Response.Headers["Access-Control-Allow-Credentials"] = new[] { "true" };
-            }
             string[] method;
             if (context.Request.Method == "OPTIONS" && context.Request.Headers.TryGetValue("Access-Control-Request-Method", out method))
             {

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.AspNet.WebApi.Cors and Microsoft.AspNet.Cors (not served): EnableCorsAttribute, its CorsPolicy
-// and HttpConfiguration.EnableCors, which add Access-Control-Allow-Origin to Web API answers for the origins the policy allows.
+// and HttpConfiguration.EnableCors, which add Access-Control-Allow-Origin (no credentials) to Web API answers for the origins the policy allows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,14 +17,12 @@ namespace System.Web.Cors
 
         public IList<string> Origins { get; } = new List<string>();
 
-        public bool SupportsCredentials { get; set; }
-
         /// <summary>The Access-Control-Allow-Origin value for the origin, or null when the policy does not allow it.</summary>
         public string AllowedOrigin(string origin)
         {
             if (AllowAnyOrigin)
             {
-                return SupportsCredentials ? origin : "*";
+                return "*";
             }
             return Origins.Contains(origin, StringComparer.OrdinalIgnoreCase) ? origin : null;
         }
