@@ -12,7 +12,7 @@ namespace IXNEVAN.SSP.Common.Logging
 
         static Logger()
         {
-            var fileInfo = new FileInfo(Path.Combine(AssemblyHelper.AssemblyDirectory, "log.config"));
+            var fileInfo = new FileInfo(Path.Combine(AssemblyHelper.AssemblyDirectory, Constants.CONST_LOG_CONFIG_FILE_NAME));
             log4net.Config.XmlConfigurator.ConfigureAndWatch(fileInfo);
 
             if (!fileInfo.Exists)
@@ -59,7 +59,7 @@ namespace IXNEVAN.SSP.Common.Logging
         public static void Debug(string msg, params string[] param)
         {
             if (Log == null) return;
-            Log.Debug(param.Length != 0 ? string.Format((string)msg, (object[])param) : msg);
+            Log.Debug(param.Length != 0 ? string.Format(msg, param) : msg);
         }
 
         public static void DebugWithTime(object msg, Stopwatch stopWatch)
