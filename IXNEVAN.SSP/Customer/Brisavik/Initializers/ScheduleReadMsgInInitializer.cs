@@ -17,7 +17,7 @@ namespace IXNEVAN.SSP.Customer.Brisavik.Initializers
     {
         public void RunAfterStartup(IActorFactoryService actorFactoryService)
         {
-            var iActorRef = actorFactoryService.CreateRootActor<ExchangeMailManagerActor>("ActorScheduler_IMAPActor");
+            var exchangeMailManagerActor = actorFactoryService.CreateRootActor<ExchangeMailManagerActor>("ActorScheduler_IMAPActor");
             var wakeupSchedulerActor = actorFactoryService.CreateRootActor<WakeupSchedulerActor>("ActorScheduler_WakeupSchedulerActor");
 
             var readMsgInActor = actorFactoryService.CreateRootActor<ReadMsgInActor>("ActorScheduler_ReadMsgInActor");
@@ -25,9 +25,9 @@ namespace IXNEVAN.SSP.Customer.Brisavik.Initializers
             var actorSystem = actorFactoryService.GetActorSystem();
             actorSystem.Scheduler.ScheduleTellRepeatedly(TimeSpan.FromSeconds(60), TimeSpan.FromSeconds(60),
                 readMsgInActor, new ReadMsgInCommand(), null);
-            Logger.Info($"Scheduled ReadMsgInCommand to run every 60 seconds.");
+            Logger.Info("Scheduled ReadMsgInCommand to run every 60 seconds.");
 
-            Logger.Info($"Scheduled WakeupSchedulerCmd to run every 60 seconds.");
+            Logger.Info("Scheduled WakeupSchedulerCmd to run every 60 seconds.");
             actorSystem.Scheduler.ScheduleTellRepeatedly(TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(60),
                 wakeupSchedulerActor, new WakeupSchedulerCmd(), null);
 
@@ -35,7 +35,7 @@ namespace IXNEVAN.SSP.Customer.Brisavik.Initializers
             actorSystem.Scheduler.ScheduleTellRepeatedly(
             TimeSpan.FromSeconds(5),
             TimeSpan.FromSeconds(120),
-            iActorRef,
+            exchangeMailManagerActor,
             new ReceiveMessagesCmd(),
             null );
         }
