@@ -101,12 +101,12 @@ namespace IXNEVAN.SSP.Data.Extensions {
 
                     #region Extract fields
 
-                    var femInput = GetFormDataFromHtmlString(cloudTrustResult);
+                    var formInput = GetFormDataFromHtmlString(cloudTrustResult);
 
                     #endregion
 
                     #region POST token to CloudId
-                    HttpWebRequest remoteLoginRequest = WebRequest.Create(femInput.Action) as HttpWebRequest;
+                    HttpWebRequest remoteLoginRequest = WebRequest.Create(formInput.Action) as HttpWebRequest;
                     remoteLoginRequest.Method = "POST";
                     remoteLoginRequest.ContentType = "application/x-www-form-urlencoded";
                     remoteLoginRequest.UserAgent = CONST_USER_AGENT;
@@ -117,7 +117,7 @@ namespace IXNEVAN.SSP.Data.Extensions {
                     // Angi data som skal sendes.
                     
                     using (Stream stream = remoteLoginRequest.GetRequestStream()) {
-                        byte[] buffer = Encoding.UTF8.GetBytes(femInput.FormUrlEncoded);
+                        byte[] buffer = Encoding.UTF8.GetBytes(formInput.FormUrlEncoded);
                         stream.Write(buffer, 0, buffer.Length);
                     }
 

@@ -42,7 +42,7 @@ namespace IXNEVAN.SSP.Services.Actors.Mail
                         response.Success = true;
                         break;
                     case TaskStatus.Faulted:
-                        Logger.Error(string.Format(self.Path.Name + ": Error sending mail."), task.Exception);
+                        Logger.Error(self.Path.Name + ": Error sending mail.", task.Exception);
                         response.Exception = task.Exception.InnerException;
                         break;
                 }

@@ -120,26 +120,25 @@ namespace IXNEVAN.SSP.Services
                 return r.ToArray();
             };
 
-            result["company"] = StringArrayToOptionArraxy(Lists.companies);
-            result["title"] = StringArrayToOptionArraxy(Lists.titles);
-            result["privCountry"] = StringArrayToOptionArraxy(Lists.countries);
-            result["role"] = StringArrayToOptionArraxy(Lists.roles);
-            result["gender"] = StringArrayToOptionArraxy(Lists.gender);
-            result["typeOfEmployment"] = StringArrayToOptionArraxy(Lists.typeOfEmplyment);
-            result["role"] = StringArrayToOptionArraxy(Lists.roles);
-            result["vacationDays"] = StringArrayToOptionArraxy(new[] { "25", "28", "30" });
-            result["creditCard"] = StringArrayToOptionArraxy(Lists.creditcards);
+            result["company"] = StringArrayToOptionArray(Lists.companies);
+            result["title"] = StringArrayToOptionArray(Lists.titles);
+            result["privCountry"] = StringArrayToOptionArray(Lists.countries);
+            result["role"] = StringArrayToOptionArray(Lists.roles);
+            result["gender"] = StringArrayToOptionArray(Lists.gender);
+            result["typeOfEmployment"] = StringArrayToOptionArray(Lists.typeOfEmployment);
+            result["role"] = StringArrayToOptionArray(Lists.roles);
+            result["vacationDays"] = StringArrayToOptionArray(new[] { "25", "28", "30" });
+            result["creditCard"] = StringArrayToOptionArray(Lists.creditcards);
 
             return result;
         }
 
-        private Func<int?, Option[]> StringArrayToOptionArraxy(string[] optionstrings)
+        private Func<int?, Option[]> StringArrayToOptionArray(string[] optionstrings)
         {
-            string[] strings = optionstrings;
             Func<int?, Option[]> f = parameter => {
                                                            int id = 0;
                                                            var r = new List<Option>();
-                                                           foreach (var a in strings)
+                                                           foreach (var a in optionstrings)
                                                            {
                                                                r.Add(new Option(id++, a));
                                                            }

@@ -7,11 +7,11 @@ using Microsoft.SharePoint.Client;
 
 namespace IXNEVAN.SSP.Services.Mail
 {
-    public class SharePointListSendSendMailService : ISendMailService
+    public class SharePointListSendMailService : ISendMailService
     {
         private readonly ISharePointContext _sharePointContext;
 
-        public SharePointListSendSendMailService(ISharePointContext sharePointContext)
+        public SharePointListSendMailService(ISharePointContext sharePointContext)
         {
             _sharePointContext = sharePointContext;
         }
@@ -57,7 +57,7 @@ namespace IXNEVAN.SSP.Services.Mail
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error("Unhandled exception in SharePointListSendSendMailService", ex);
+                    Logger.Error("Unhandled exception in SharePointListSendMailService", ex);
                     throw;
                 }
             }

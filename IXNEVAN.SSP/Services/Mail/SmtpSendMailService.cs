@@ -14,15 +14,15 @@ namespace IXNEVAN.SSP.Services.Mail
 
         public SmtpSendMailService()
         {
-            var sa = ConfigurationManager.AppSettings["SmtpAddress"];
-            if (!string.IsNullOrEmpty(sa))
+            var smtpAddress = ConfigurationManager.AppSettings["SmtpAddress"];
+            if (!string.IsNullOrEmpty(smtpAddress))
             {
-                this.smtpServer = sa;
+                this.smtpServer = smtpAddress;
             }
-            var sft = ConfigurationManager.AppSettings["SmtpForceTo"];
-            if (!string.IsNullOrEmpty(sft))
+            var smtpForceTo = ConfigurationManager.AppSettings["SmtpForceTo"];
+            if (!string.IsNullOrEmpty(smtpForceTo))
             {
-                this.forceTo = sft;
+                this.forceTo = smtpForceTo;
             }
 
         }
