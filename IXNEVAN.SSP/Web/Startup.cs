@@ -40,7 +40,7 @@ using Akka.Actor;
 using Akka.DI.Core;
 using IXNEVAN.SSP.Data.Context;
 using IXNEVAN.SSP.Data.Interfaces;
-using IXNEVAN.SSP.Web.DelagatingHandlers;
+using IXNEVAN.SSP.Web.DelegatingHandlers;
 using Akka.DI.AutoFac;
 
 namespace IXNEVAN.SSP.Web
@@ -51,7 +51,7 @@ namespace IXNEVAN.SSP.Web
         private IEnumerable<IActorInitializer> Initializers { get; set; }
 
         [ImportMany(typeof(IBootstrapper))]
-        private IEnumerable<IBootstrapper> Boostrappers { get; set; }
+        private IEnumerable<IBootstrapper> Bootstrappers { get; set; }
 
         public Startup()
         {
@@ -140,7 +140,7 @@ namespace IXNEVAN.SSP.Web
 
             containerBuilder.RegisterInstance(akkaSystem);
 
-            foreach (var builder in Boostrappers.OrderByDescending(x => x.Order))
+            foreach (var builder in Bootstrappers.OrderByDescending(x => x.Order))
             {
                 Logger.Info("- Bootstrapper: " + builder.GetType().FullName);
                 builder.RegisterDependencies(containerBuilder);
@@ -213,7 +213,7 @@ namespace IXNEVAN.SSP.Web
                     var errorObjectContent = responseException.Response.Content as ObjectContent<HttpError>;
                     if (errorObjectContent != null)
                     {
-                        var error = ((ObjectContent) errorObjectContent).Value as HttpError;
+                        var error = errorObjectContent.Value as HttpError;
                         if (error != null)
                         {
                             errorMessage = error.Aggregate("", (x, y) => $"{x}{y.Key}: {y.Value} {Environment.NewLine}");
@@ -242,7 +242,7 @@ namespace IXNEVAN.SSP.Web
         }
     }    
 
-    namespace DelagatingHandlers
+    namespace DelegatingHandlers
     {
         public class LogRequestAndResponseHandler : DelegatingHandler
         {

@@ -44,10 +44,10 @@ namespace IXNEVAN.SSP.Web.FileSystem
                 if (physicalFileSystem.TryGetDirectoryContents(subpath, out localContents))
                 {
                     var localContentsList = localContents as IList<IFileInfo> ?? localContents.ToArray();
-                    var existingContens = contents.ToArray();
+                    var existingContents = contents.ToArray();
 
-                    var hs = new HashSet<IFileInfo>(localContentsList, new CirectoyContentComparer());
-                    hs.UnionWith(existingContens);
+                    var hs = new HashSet<IFileInfo>(localContentsList, new DirectoryContentComparer());
+                    hs.UnionWith(existingContents);
 
                     contents = hs.ToList();
 
@@ -58,7 +58,7 @@ namespace IXNEVAN.SSP.Web.FileSystem
             return contents.Any();
         }
 
-        private class CirectoyContentComparer : IEqualityComparer<IFileInfo>
+        private class DirectoryContentComparer : IEqualityComparer<IFileInfo>
         {
             public bool Equals(IFileInfo p1, IFileInfo p2)
             {
