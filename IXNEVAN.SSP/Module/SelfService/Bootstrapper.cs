@@ -7,6 +7,8 @@ using IXNEVAN.SSP.Common.Interfaces;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Activity;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.AzureSearchManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.TaskManager;
+using IXNEVAN.SSP.Module.SelfService.Integration.Actors.TicketManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.EntityManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager;
 using IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileStore;

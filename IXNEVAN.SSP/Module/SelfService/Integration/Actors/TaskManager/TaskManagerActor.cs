@@ -21,7 +21,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Task = IXNEVAN.SSP.Module.SelfService.Model.Domain.Task;
 
-namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.TaskManager
 {
     public class TaskManagerActor : ReceiveActor
     {

@@ -22,7 +22,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 
-namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Condition
+namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.TicketManager
 {
     public class TicketManagerActor : ReceiveActor
     {
