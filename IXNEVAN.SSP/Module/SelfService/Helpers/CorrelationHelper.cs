@@ -7,7 +7,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
         }
     }
 
-    public struct hejsan {
+    public struct CorrelationKey {
         private long ticketid;
         private long taskid;
         private string pguid;

@@ -421,7 +421,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                     goodShape = true;
                 }
 
-                int wierdLineCount = 0;
+                int weirdLineCount = 0;
                 foreach (BsonDocument wlone in shapesArray.Where(s => s.Contains("points")))
                 {
 
@@ -435,28 +435,28 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
                         if (fromId != null && toId != null)
                         {
                             fromId.Links.Add(toId.guid);
-                            wierdLineCount++;
+                            weirdLineCount++;
                             toId.InsideChain = true;
                         }
                     }
                 }
                 if (parent.Children.Count() > 0)
                 {
-                    var unChainnedChildren1 = parent.Children.Where(c1 => c1.InsideChain == false);
-                    var chainnedChildren1 = parent.Children.Where(c1 => c1.InsideChain);
-                    if (unChainnedChildren1.Count() > 1)
+                    var unchainedChildren1 = parent.Children.Where(c1 => c1.InsideChain == false);
+                    var chainedChildren1 = parent.Children.Where(c1 => c1.InsideChain);
+                    if (unchainedChildren1.Count() > 1)
                     {
-                        if (chainnedChildren1.Count() > 0)
+                        if (chainedChildren1.Count() > 0)
                         {
                             System.Console.WriteLine("!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!! VERY BIG PROBLEM 1 !!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!");
                         }
                         else
                         {
-                            var unChainnedChildren2 = parent.Children.OrderBy(c1 => c1.guid);
-                            for (var i = 1; i < unChainnedChildren2.Count(); i++)
+                            var unchainedChildren2 = parent.Children.OrderBy(c1 => c1.guid);
+                            for (var i = 1; i < unchainedChildren2.Count(); i++)
                             {
-                                var current = unChainnedChildren2.ElementAt(i - 1);
-                                var next = unChainnedChildren2.ElementAt(i);
+                                var current = unchainedChildren2.ElementAt(i - 1);
+                                var next = unchainedChildren2.ElementAt(i);
                                 next.InsideChain = true;
                                 current.Links.Add(next.guid);
                             }

@@ -133,8 +133,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.ExchangeMailManager
                     foreach (EmailMessage mess in findResults)
                     {
                         EmailMessage message = EmailMessage.Bind(service, mess.Id);
-                        PropertySet prps = new PropertySet(BasePropertySet.FirstClassProperties, new List<PropertyDefinitionBase> { new ExtendedPropertyDefinition(4115, MapiPropertyType.Binary) });
-                        message = EmailMessage.Bind(service, message.Id, prps);
+                        PropertySet propertySet = new PropertySet(BasePropertySet.FirstClassProperties, new List<PropertyDefinitionBase> { new ExtendedPropertyDefinition(4115, MapiPropertyType.Binary) });
+                        message = EmailMessage.Bind(service, message.Id, propertySet);
                         
                         message.Delete(DeleteMode.MoveToDeletedItems);
                         Self.Tell(new MessageReceivedCmd(message.Subject, message.Body));

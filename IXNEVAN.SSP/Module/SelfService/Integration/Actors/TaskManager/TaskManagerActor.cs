@@ -234,12 +234,12 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.TaskManager
                 if (cmd.TicketId.HasValue)
                 {
                     //Find all task for a ticket
-                    var ticketRespons = AkkaHelper.StaticAkkaHelper.AskSync<LoadTicketResult>(ActorSystemRefs.TicketManager, new LoadTicketCmd(cmd.TicketId.Value));
-                    if (ticketRespons != null)
+                    var ticketResponse = AkkaHelper.StaticAkkaHelper.AskSync<LoadTicketResult>(ActorSystemRefs.TicketManager, new LoadTicketCmd(cmd.TicketId.Value));
+                    if (ticketResponse != null)
                     {
-                        if (ticketRespons.Status == LoadTicketResult.StatusEnum.OK)
+                        if (ticketResponse.Status == LoadTicketResult.StatusEnum.OK)
                         {
-                            array = ticketRespons.Ticket.TaskIdArray;
+                            array = ticketResponse.Ticket.TaskIdArray;
                             foreach (var taskId in array)
                             {
                                 var permissionResult = AkkaHelper.StaticAkkaHelper.AskSync<QueryPermissionsOnObjectResult>(ActorSystemRefs.PermissionsManager, new QueryPermissionsOnObjectCmd("task", taskId));
