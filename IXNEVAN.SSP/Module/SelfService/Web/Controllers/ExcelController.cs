@@ -135,19 +135,19 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
                     string site = "";
                     string end_date_time = "";
                     string creation_date_of_request = "";
-                    string date = "";
+                    string supplier = "";
                     string description = "";
-                    string immediat = "";
-                    string recommandations = "";
-                    string sous_recommandations = "";
-                    string fournisseurs = "";
+                    string dateOfAnswer = "";
+                    string deadlineOfAnswer = "";
+                    string prescriber = "";
+                    string origin = "";
                     string etat = "";
-                    string xx = "";
-                    string xxx = "";
-                    string xxxx = "";
-                    string xxxxx = "";
-                    string xxxxxx = "";
-                    string xxxxxxx = "";
+                    string annualQuantities = "";
+                    string annualBudget = "";
+                    string comment = "";
+                    string costTakeOut = "";
+                    string emission = "";
+                    string reason = "";
 
                     if (rootEntityDictionary.ContainsKey("title") && rootEntityDictionary["title"] != null)
                     {
@@ -177,7 +177,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
                     if (rootEntityDictionary.ContainsKey("supplier") && rootEntityDictionary["supplier"] != null)
                     {
-                        date = rootEntityDictionary["supplier"].ToString();
+                        supplier = rootEntityDictionary["supplier"].ToString();
                     }
 
                     if (rootEntityDictionary.ContainsKey("description") && rootEntityDictionary["description"] != null)
@@ -187,7 +187,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
                     if (rootEntityDictionary.ContainsKey("deadlineOfAnswer") && rootEntityDictionary["deadlineOfAnswer"] != null)
                     {
-                        recommandations = rootEntityDictionary["deadlineOfAnswer"].ToString();
+                        deadlineOfAnswer = rootEntityDictionary["deadlineOfAnswer"].ToString();
                     }
 
 
@@ -203,7 +203,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
                     if (rootEntityDictionary.ContainsKey("dateOfAnswer") && rootEntityDictionary["dateOfAnswer"] != null)
                     {
-                        immediat = rootEntityDictionary["dateOfAnswer"].ToString();
+                        dateOfAnswer = rootEntityDictionary["dateOfAnswer"].ToString();
                     }
 
                     if (rootEntityDictionary.ContainsKey("supplierResponseDate") && rootEntityDictionary["supplierResponseDate"] != null)
@@ -217,30 +217,30 @@ namespace IXNEVAN.SSP.Module.SelfService.Web.Controllers
 
                     if (rootEntityDictionary.ContainsKey("reason") && rootEntityDictionary["reason"] != null)
                     {
-                        xxxxxxx = rootEntityDictionary["reason"].ToString();
+                        reason = rootEntityDictionary["reason"].ToString();
                     }
                     if (rootEntityDictionary.ContainsKey("annualBudget") && rootEntityDictionary["annualBudget"] != null)
                     {
-                        xxx = rootEntityDictionary["annualBudget"].ToString();
+                        annualBudget = rootEntityDictionary["annualBudget"].ToString();
                     }
                     if (rootEntityDictionary.ContainsKey("prescriber") && rootEntityDictionary["prescriber"] != null)
                     {
-                        sous_recommandations = rootEntityDictionary["prescriber"].ToString();
+                        prescriber = rootEntityDictionary["prescriber"].ToString();
                     }
                     if (rootEntityDictionary.ContainsKey("costTakeOut") && rootEntityDictionary["costTakeOut"] != null)
                     {
-                        xxxxx = rootEntityDictionary["costTakeOut"].ToString();
+                        costTakeOut = rootEntityDictionary["costTakeOut"].ToString();
                     }
                     if (rootEntityDictionary.ContainsKey("emission") && rootEntityDictionary["emission"] != null)
                     {
-                        xxxxxx = rootEntityDictionary["emission"].ToString();
+                        emission = rootEntityDictionary["emission"].ToString();
                     }
 
                   
 
-                    setRow(ws, rowCount, title, type, responsable, site, date, creation_date_of_request,
-                        recommandations, end_date_time, description, immediat, sous_recommandations, fournisseurs, etat, xxx, xx,
-                        xxxx, xxxxx, xxxxxx, xxxxxxx);
+                    setRow(ws, rowCount, title, type, responsable, site, supplier, creation_date_of_request,
+                        deadlineOfAnswer, end_date_time, description, dateOfAnswer, prescriber, origin, etat, annualBudget, annualQuantities,
+                        comment, costTakeOut, emission, reason);
                     rowCount++;
                 }
 
