@@ -96,24 +96,24 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
             }
         }
 
-        private string generateKey(string str1, long id)
+        private string generateKey(string first, long second)
         {
-            return String.Format("{0}¤{1}", str1.ToLower(), id);
+            return String.Format("{0}¤{1}", first.ToLower(), second);
         }
 
-        private string generateKey(string str1, string str2)
+        private string generateKey(string first, string second)
         {
-            return String.Format("{0}¤{1}", str1.ToLower(), str2);
+            return String.Format("{0}¤{1}", first.ToLower(), second);
         }
 
-        private string generateKey(long str1, long str2)
+        private string generateKey(long first, long second)
         {
-            return String.Format("{0}¤{1}", str1, str2);
+            return String.Format("{0}¤{1}", first, second);
         }
 
-        private string generateKey(long str1, string str2)
+        private string generateKey(long first, string second)
         {
-            return String.Format("{0}¤{1}", str1, str2.ToLower());
+            return String.Format("{0}¤{1}", first, second.ToLower());
         }
 
 
@@ -129,8 +129,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.PermissionsManager
         {
             var result = ActorSystemRefs.PermissionFileStore.AskSync<LoadFileResult>(new LoadFileCmd(objectId, collection, "permission", LoadFileCmd.FileType.Json));
             var key = generateKey(objectId, collection);
-            var pfu = result.Status == LoadFileResult.StatusEnum.NotFound ? new PermissionsForObject(objectId, collection) : PermissionsForObject.create(result.Json);
-            this.objectPermissionsStore[key] = pfu;
+            var pfo = result.Status == LoadFileResult.StatusEnum.NotFound ? new PermissionsForObject(objectId, collection) : PermissionsForObject.create(result.Json);
+            this.objectPermissionsStore[key] = pfo;
         }
 
         private PermissionsForUser getPermissionsForUser(string userId, string term)
