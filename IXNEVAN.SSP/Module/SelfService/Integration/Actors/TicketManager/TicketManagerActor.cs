@@ -440,7 +440,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.TicketManager
             {
                 List<Ticket> Items = new List<Ticket>();
 
-                QueryPermissionsForUserResult result1 = StaticAkkaHelper.AskSync<QueryPermissionsForUserResult>(ActorSystemRefs.PermissionsManager, new QueryPermissionsForUserCmd("ticket", cmd.Roles));
+                QueryPermissionsForUserResult result1 = StaticAkkaHelper.AskSync<QueryPermissionsForUserResult>(ActorSystemRefs.PermissionsManager, new QueryPermissionsForUserCmd(TICKET_TERM_NAME, cmd.Roles));
 
                 if ( result1 != null && result1.Status == QueryPermissionsForUserResult.StatusEnum.OK)
                 {
