@@ -126,7 +126,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Activity
                 if (task == null) {
                     Logger.Warn("task == null");
                     _msgInOutService.UpdateMsgInStatus(msgIn.Id.Value, 11);
-                    return;
+                    continue;
                 }
                 
                     if (msgIn.IntStatus == 2) {

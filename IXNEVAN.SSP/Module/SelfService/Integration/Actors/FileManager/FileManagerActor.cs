@@ -281,9 +281,6 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.FileManager
                 {
                     Sender.Tell(new QueryFileResult(null, QueryFileResult.StatusEnum.OK), Self);
                 }
-
-                var result2 = new QueryFileResult(null, QueryFileResult.StatusEnum.OK);
-                Sender.Tell(result2, Self);
             }
             catch (Exception ex)
             {

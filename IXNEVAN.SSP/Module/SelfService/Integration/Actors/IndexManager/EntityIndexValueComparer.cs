@@ -58,7 +58,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.IndexManager
 
             if (operation == EvaluationOperation.Contains)
             {
-                return first.Contains(second);
+                return second != null && first.Contains(second);
             }
 
             return false;

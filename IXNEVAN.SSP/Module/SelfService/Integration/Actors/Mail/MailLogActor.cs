@@ -80,6 +80,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Mail
             catch (Exception ex)
             {
                 Logger.Error(Self.Path.Name + ": Unhandled exception in MailLogActor GetMailLogCommand", ex);
+                Sender.Tell(new Status.Failure(ex), Self);
             }
         }
 

@@ -42,7 +42,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler
             try
             {
                 Logger.Debug(Self.Path.Name + ": OnReceive ScheduleNotifyCmd");
-                long reminderId = int.Parse(cmd.ScheduleOnce.ObjectId);
+                long reminderId = long.Parse(cmd.ScheduleOnce.ObjectId);
                 string reminderType = cmd.ScheduleOnce.ScheduleType;
 
                 _workflowActor.Tell(new ReminderCommand(reminderId, reminderType), ActorRefs.NoSender);

@@ -47,9 +47,13 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler
                 var storage = JsonConvert.DeserializeObject<ScheduleStorage>(result.Json);
                 return storage.Schedules;
             }
-            else
+            else if (result.Status == LoadFileResult.StatusEnum.NotFound)
             {
                 return new List<ScheduleOnceModel>();
+            }
+            else
+            {
+                throw new Exception("Can not load the schedules of " + id);
             }
         }
 

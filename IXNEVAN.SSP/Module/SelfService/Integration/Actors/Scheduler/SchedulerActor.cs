@@ -51,6 +51,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Scheduler
                 ScheduleStorage schedulerStorage = JsonConvert.DeserializeObject<ScheduleStorage>(loadFileResult.Json);
                 return schedulerStorage.Schedules;
             }
+            if (loadFileResult.Status == LoadFileResult.StatusEnum.Error)
+            {
+                throw new Exception("Can not load the schedules of " + partitionKey);
+            }
             return new List<ScheduleOnceModel>();
         }
 

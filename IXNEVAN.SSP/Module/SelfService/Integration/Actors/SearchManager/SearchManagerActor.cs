@@ -48,7 +48,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.SearchManager
                 }
                 else
                 {
-                    Sender.Tell(new SearchEntityEntityResult(null, result == null ? SearchEntityEntityResult.StatusEnum.Error : SearchEntityEntityResult.StatusEnum.NotFound), Self);
+                    Sender.Tell(new SearchEntityEntityResult(null, result == null || result.Status == LoadEntityResult.StatusEnum.Error ? SearchEntityEntityResult.StatusEnum.Error : SearchEntityEntityResult.StatusEnum.NotFound), Self);
                 }
             }
             catch (Exception e)

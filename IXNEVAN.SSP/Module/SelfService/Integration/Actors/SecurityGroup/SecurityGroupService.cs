@@ -80,7 +80,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.SecurityGroup
             #endregion
         }
 
-        private static List<SelfServiceSecurityGroup> list = null;
+        private List<SelfServiceSecurityGroup> list = null;
         public List<SelfServiceSecurityGroup> DownloadSecurityGroups(string tenantGuid, string pageGuid)
         {
             if (string.IsNullOrEmpty(tenantGuid))

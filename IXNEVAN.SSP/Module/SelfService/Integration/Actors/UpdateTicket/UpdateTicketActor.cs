@@ -41,6 +41,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.UpdateTicket
             catch (Exception ex)
             {
                 Logger.Error("Error in setAttribute", ex);
+                throw;
             }
         }
 

@@ -133,6 +133,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Integration.Actors.Workflow
             if (activity.ActivityType == "update")
             {
                 var res = AkkaHelper.StaticAkkaHelper.AskSync<string>(_updateTicketActor, new UpdateTicketCommand(ticket.Id.Value, ticket.Json, activity, ticket.testMode));
+                endProcess = "error".Equals(res);
             }
         }
 
