@@ -367,7 +367,8 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
                     if (de.Properties["manager"] != null && de.Properties["manager"].Count > 0)
                     {
                         string managerDN = de.Properties["manager"][0].ToString();
-                        return new ActiveDirectoryUser(UserPrincipal.FindByIdentity(ctx, managerDN));
+                        var managerPrincipal = UserPrincipal.FindByIdentity(ctx, managerDN);
+                        return managerPrincipal == null ? null : new ActiveDirectoryUser(managerPrincipal);
                     }
                 }
             }

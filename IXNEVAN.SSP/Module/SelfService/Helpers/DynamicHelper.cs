@@ -43,7 +43,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
                 }
                 else if (jval.Type == Newtonsoft.Json.Linq.JTokenType.Integer)
                 {
-                    edict[name] = jval.Value<int>();
+                    edict[name] = jval.Value<long>();
                 }
                 else if (jval.Type == Newtonsoft.Json.Linq.JTokenType.Date)
                 {
@@ -51,7 +51,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
                 }
                 else if (jval.Type == Newtonsoft.Json.Linq.JTokenType.Float)
                 {
-                    edict[name] = jval.Value<float>();
+                    edict[name] = jval.Value<double>();
                 }
             }
         }

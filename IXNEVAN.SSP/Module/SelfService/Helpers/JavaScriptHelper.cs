@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using IXNEVAN.SSP.Module.SelfService.Services.JavaScript;
 
@@ -13,7 +14,7 @@ namespace IXNEVAN.SSP.Module.SelfService.Helpers
             string to1 = _javaScriptService.ExecuteTemplate(json, to);
             if (!String.IsNullOrEmpty(to1))
             {
-                string[] _to = to1.Split(';');
+                string[] _to = to1.Split(';').Select(t => t.Trim()).Where(t => t.Length > 0).ToArray();
                 if (_to.Length > 0)
                 {
                     list.AddRange(_to);

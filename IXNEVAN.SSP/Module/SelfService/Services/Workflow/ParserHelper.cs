@@ -31,10 +31,10 @@ namespace IXNEVAN.SSP.Module.SelfService.Services.Workflow
 
         public static System.Windows.Rect SafeGetRect(BsonDocument o, String key)
         {
-            double x = SafeGetDouble(o, "properties", "x");
-            double y = SafeGetDouble(o, "properties", "y");
-            double width = SafeGetDouble(o, "properties", "width");
-            double height = SafeGetDouble(o, "properties", "height");
+            double x = SafeGetDouble(o, key, "x");
+            double y = SafeGetDouble(o, key, "y");
+            double width = SafeGetDouble(o, key, "width");
+            double height = SafeGetDouble(o, key, "height");
             System.Windows.Point point = new System.Windows.Point(x-width/2, y-height/2);
             System.Windows.Size size = new System.Windows.Size(width, height);
             System.Windows.Rect r = new System.Windows.Rect(point, size);
