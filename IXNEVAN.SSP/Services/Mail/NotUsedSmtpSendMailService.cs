@@ -85,12 +85,21 @@ namespace IXNEVAN.SSP.Services.Mail
             if (from != null)
                 mail.From = from;
 
-            foreach (var recipient in to)
+            if (forceTo != null)
             {
-                mail.To.Add(recipient);
+                mail.To.Add(forceTo);
+            }
+            else
+            {
+                foreach (var recipient in to)
+                {
+                    mail.To.Add(recipient);
+                }
             }
 
-            var smtpClient = new SmtpClient();
+            var smtpClient = smtpServer == null
+                ? new SmtpClient()
+                : new SmtpClient(smtpServer);
             return smtpClient.SendMailAsync(mail);
         }
     }
